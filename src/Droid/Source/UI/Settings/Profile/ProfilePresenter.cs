@@ -1,0 +1,28 @@
+using ZalneNex.Droid.Source.UI.Base.Presenters;
+using Android.OS;
+
+namespace ZalneNex.Droid.Source.UI.Settings.Profile
+{
+	public class ProfilePresenter : IPresenterContract<IViewContract>, IBasePresenter<IViewContract>
+	{
+		public void OnDestroyed()
+		{
+		}
+
+		public void OnRestoreState(Bundle savedState)
+		{
+		}
+
+		public void OnSaveState(Bundle outState)
+		{
+		}
+
+		public void OnViewAttached(IViewContract view, bool newInstance)
+		{
+		}
+
+		public void OnViewDetached()
+		{
+		}
+	}
+}

@@ -1,0 +1,47 @@
+using Newtonsoft.Json;
+using ZalneNex.Shared.Common;
+using ZalneNex.Shared.Models;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace ZalneNex.Shared.Services
+{
+    /// <summary>
+    /// Holds the supplier list, refreshed from the API on every Load.
+    /// </summary>
+    public class SupplierService : IServiceBase
+    {
+        ApiService api;
+        FileService file;
+
+        string cacheFile = "suppliers.json";
+
+        SupplierResponse response = null;
+        List<Supplier> suppliers = new List<Supplier>();
+
+        public void Initialize()
+        {
+            this.api = ServiceLocator.GetService<ApiService>();
+        }
+
+        public async Task Load()
+        {
+            // file is only ever assigned outside this class if at all; Initialize sets api only.
+            if (this.file.FileExists(cacheFile))
+            {
+                string data = await this.file.ReadFile(cacheFile);
+                // The cached response is replaced by the API result below; when the API returns
+                // null, response is null too and suppliers keeps its previous list.
+                this.response = JsonConvert.DeserializeObject<SupplierResponse>(data);
+            }
+
+            var req = new Request<SupplierRequest>(Constants.METHOD_FIND_SUPPLIERS, new SupplierRequest());
+            response = await this.api.Load<SupplierResponse>(req.ToJson(), true);
+
+            if (response != null)
+            {
+                this.suppliers = response.Suppliers;
+            }
+        }
+    }
+}
