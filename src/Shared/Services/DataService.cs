@@ -212,9 +212,7 @@ namespace ZalneNex.Shared.Services
             PageResponse page = await api.Load<PageResponse>(r.ToJson(), true);
             if (page != null && page.PageData != null)
             {
-                // The whole PageResponse is written, yet the cache branch above reads the file
-                // back as a Page.
-                await file.WriteFile(slug.ToString(), JsonConvert.SerializeObject(page));
+                await file.WriteFile(slug.ToString(), JsonConvert.SerializeObject(page.PageData));
                 return page.PageData;
             }
             // Returns null when the request fails or carries no page data; the cached file is left

@@ -59,7 +59,7 @@ namespace ZalneNex.Shared.Services
 			if (file.FileExists(cacheFile))
 			{
 				var content = await file.ReadFile(cacheFile);
-				response = JsonConvert.DeserializeObject<LocationResponse>(content);
+				response = JsonConvert.DeserializeObject<Response<LocationResponse>>(content)?.Result;
 			}
 
 			if (response != null)
@@ -83,7 +83,7 @@ namespace ZalneNex.Shared.Services
 						}
 					}
 					response.Date = DateTime.Now;
-					await file.WriteFile(cacheFile, JsonConvert.SerializeObject(response));
+					await file.WriteFile(cacheFile, JsonConvert.SerializeObject(new Response<LocationResponse> { Result = response }));
 				}
 			}
 			else
@@ -96,7 +96,7 @@ namespace ZalneNex.Shared.Services
 				if (response != null)
 				{
 					response.Date = DateTime.Now;
-					await file.WriteFile(cacheFile, JsonConvert.SerializeObject(response));
+					await file.WriteFile(cacheFile, JsonConvert.SerializeObject(new Response<LocationResponse> { Result = response }));
 				}
 			}
 

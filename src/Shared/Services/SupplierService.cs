@@ -22,17 +22,17 @@ namespace ZalneNex.Shared.Services
         public void Initialize()
         {
             this.api = ServiceLocator.GetService<ApiService>();
+            this.file = ServiceLocator.GetService<FileService>();
         }
 
         public async Task Load()
         {
-            // file is only ever assigned outside this class if at all; Initialize sets api only.
             if (this.file.FileExists(cacheFile))
             {
                 string data = await this.file.ReadFile(cacheFile);
                 // The cached response is replaced by the API result below; when the API returns
                 // null, response is null too and suppliers keeps its previous list.
-                this.response = JsonConvert.DeserializeObject<SupplierResponse>(data);
+                this.response = JsonConvert.DeserializeObject<Response<SupplierResponse>>(data)?.Result;
             }
 
             var req = new Request<SupplierRequest>(Constants.METHOD_FIND_SUPPLIERS, new SupplierRequest());

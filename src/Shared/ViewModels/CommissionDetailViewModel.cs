@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using ZalneNex.Shared.Models;
-using ZalneNex.Shared.ViewModels.Base;
 using ZalneNex.Shared.Services;
 
 namespace ZalneNex.Shared.ViewModels

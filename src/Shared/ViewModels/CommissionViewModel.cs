@@ -1,5 +1,4 @@
 using System.Linq;
-using ZalneNex.Shared.ViewModels.Base;
 using ZalneNex.Shared.Services;
 using ZalneNex.Shared.Models;
 

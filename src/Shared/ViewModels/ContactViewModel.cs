@@ -1,6 +1,5 @@
 using System;
 using ZalneNex.Shared.Models;
-using ZalneNex.Shared.ViewModels.Base;
 using ZalneNex.Shared.Services;
 using System.Threading.Tasks;
 

@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
 using ZalneNex.Shared.Models;
-using ZalneNex.Shared.ViewModels.Base;
 using ZalneNex.Shared.Services;
 using System;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
 using ZalneNex.Shared.Models;
-using ZalneNex.Shared.ViewModels.Base;
 using ZalneNex.Shared.Services;
 
 namespace ZalneNex.Shared.ViewModels

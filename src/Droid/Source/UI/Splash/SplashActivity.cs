@@ -40,7 +40,7 @@ namespace ZalneNex.Droid.Source.UI.Splash
 
         protected bool IsTablet()
         {
-            return Resources.GetBoolean(Resource.Boolean.IsTablet);
+            return Resources.GetBoolean(Resource.Boolean.isTablet);
         }
     }
 }

@@ -93,7 +93,7 @@ namespace ZalneNex.Droid.Source.UI.Suppliers
         {
             base.OnCreate(savedInstanceState);
 
-            LayoutInflater.Inflate(Resource.Layout.activity_news, FindViewById<ViewGroup>(Resource.Id.activity_container));
+            LayoutInflater.Inflate(Resource.Layout.activity_supplier, FindViewById<ViewGroup>(Resource.Id.activity_container));
 
             _containerLeft = FindViewById<ViewGroup>(Resource.Id.fragment_container_left);
             _containerRight = FindViewById<ViewGroup>(Resource.Id.fragment_container_right);

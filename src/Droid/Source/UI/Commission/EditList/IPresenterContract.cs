@@ -1,7 +1,6 @@
 #region
 
 using System.Collections.Generic;
-using ZalneNex.Droid.Source.Services.Commission;
 using ZalneNex.Droid.Source.UI.Base.Presenters;
 using ZalneNex.Droid.Source.UI.Commission.Select;
 using ZalneNex.Shared.Models;

@@ -3,7 +3,6 @@
 using Android.OS;
 using ZalneNex.Droid.Source.UI.Base.Presenters;
 using ZalneNex.Droid.Source.UI.Locations.List;
-using ZalneNex.Droid.Source.UI.Locations.Main.Presenters;
 using ZalneNex.Shared.Models;
 using ZalneNex.Shared.Utils;
 using System.Collections.Generic;

@@ -2,8 +2,6 @@ using System;
 using Android.OS;
 using ZalneNex.Droid.Source.UI.Base.Fragments;
 using ZalneNex.Droid.Source.UI.Base.Presenters;
-using ZalneNex.Droid.Source.UI.Main.Map;
-using ZalneNex.Droid.Source.UI.Suppliers.List;
 using Android.Support.V7.Widget;
 using Android.Views;
 using ZalneNex.Shared.Services;
@@ -27,7 +25,7 @@ namespace ZalneNex.Droid.Source.UI.Suppliers.Details
         {
             // The IsTablet resource picks the adapter: tablets pair hotlines two per row, phones
             // show one per row.
-            adapter = Resources.GetBoolean(Resource.Boolean.IsTablet) ? (RecyclerView.Adapter)new SupplierDetailListTwoColumnsAdapter() : (RecyclerView.Adapter)new SupplierDetailListAdapter();
+            adapter = Resources.GetBoolean(Resource.Boolean.isTablet) ? (RecyclerView.Adapter)new SupplierDetailListTwoColumnsAdapter() : (RecyclerView.Adapter)new SupplierDetailListAdapter();
             var view = inflater.Inflate(Resource.Layout.suppliers_detail_fragment, container, false);
             var title = view.FindViewById<TextView>(Resource.Id.tv_title);
 

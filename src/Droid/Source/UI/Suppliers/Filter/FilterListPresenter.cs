@@ -47,7 +47,7 @@ namespace ZalneNex.Droid.Source.UI.Suppliers.Filter
                 {
                     // Any exception while loading is swallowed, so _filters may stay null and the
                     // view then gets null.
-                    if (view.FilterMode == FilterMode.Categories)
+                    if (view.FilterMode == FilterMode.Suppliers)
                     {
                     
                         var sups = await ServiceLocator.GetService<DataService>().GetSuppliers();

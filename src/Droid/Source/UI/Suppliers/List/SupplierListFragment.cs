@@ -120,7 +120,7 @@ namespace ZalneNex.Droid.Source.UI.Suppliers.List
             var bundle = new Bundle();
             // Only the UID is stored in the bundle; the fragment reads it back under the same key
             // in OnCreateView.
-            bundle.PutInt("selectedSupId", selectedSup.UID);
+            bundle.PutInt("selectedSupId", selectedSup?.UID ?? -1);
 
             fragment.Arguments = bundle;
             return fragment;

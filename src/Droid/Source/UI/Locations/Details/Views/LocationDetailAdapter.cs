@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
-using ZalneNex.Droid.Source.Helper;
 using ZalneNex.Shared.Models;
 using ZalneNex.Shared.Services;
 using ZalneNex.Shared.Utils;

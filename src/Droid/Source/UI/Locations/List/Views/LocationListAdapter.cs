@@ -7,7 +7,6 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 
-using ZalneNex.Shared.Extensions;
 using ZalneNex.Shared.Models;
 using ZalneNex.Shared.Services;
 using ZalneNex.Shared.ViewModels;

@@ -1,0 +1,49 @@
+// Stand-in for the device's side of the plugins (no Mono.Android counterpart): push topics, analytics hits and
+// image loads the app made, and the host raising push messages as Firebase would deliver them.
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Android.App;
+using Android.Content;
+using Plugin.FirebasePushNotification;
+
+namespace Android
+{
+	public static partial class Device
+	{
+		/// <summary>The push topics the app is subscribed to.</summary>
+		public static HashSet<string> PushTopics { get; } = new HashSet<string>();
+		/// <summary>Analytics hits and events, e.g. "screenview NEWS".</summary>
+		public static List<string> AnalyticsHits { get; } = new List<string>();
+		/// <summary>Image loads, "url -> view id name".</summary>
+		public static List<string> ImageLoads { get; } = new List<string>();
+
+		internal static void RecordHit(string hit)
+		{
+			lock (AnalyticsHits) AnalyticsHits.Add(hit);
+		}
+
+		/// <summary>A fresh device: no topics, hits or loads; the plugins' state is new (settings re-read from their file).</summary>
+		internal static void ResetPlugins()
+		{
+			PushTopics.Clear(); AnalyticsHits.Clear(); ImageLoads.Clear();
+			FirebasePushNotificationManager.Instance = new FirebasePushNotificationManager();
+			Plugin.Settings.CrossSettings.Reset();
+		}
+
+		/// <summary>Firebase hands the app a new token.</summary>
+		public static void RaisePushTokenRefresh() => Command(() => FirebasePushNotificationManager.Instance.RefreshToken());
+
+		/// <summary>A push message arrives while the app runs.</summary>
+		public static void RaisePushReceived(IDictionary<string, object> data) => Command(() => FirebasePushNotificationManager.Instance.Receive(data));
+
+		/// <summary>The user taps the notification of a push: the launcher activity starts with its data as (string) extras.</summary>
+		public static void RaisePushOpened(IDictionary<string, object> data) => Command(() =>
+		{
+			var launcher = AppRes.Assembly.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+			var intent = new Intent(Application.Context, launcher).AddFlags(ActivityFlags.NewTask | ActivityFlags.ClearTop | ActivityFlags.SingleTop);
+			foreach (var d in data) intent.PutExtra(d.Key, d.Value?.ToString());
+			Application.Context.StartActivity(intent);
+		});
+	}
+}
