@@ -30,7 +30,6 @@ namespace Android.Support.V4.App
 		public Resources Resources => (Activity ?? throw new InvalidOperationException("Fragment " + GetType().Name + " not attached to Activity")).Resources;
 		public LoaderManager LoaderManager => _loaderManager ??= new LoaderManager();
 
-		public virtual void OnCreate(Bundle savedInstanceState) { }
 		public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
 		public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
 		public virtual void OnViewStateRestored(Bundle savedInstanceState) { }
@@ -63,7 +62,7 @@ namespace Android.Support.V4.App
 
 		public FragmentManager SupportFragmentManager { get; }
 
-		/// <summary>Called for each fragment as it is attached, before its OnCreate.</summary>
+		/// <summary>Called for each fragment as it is attached.</summary>
 		public virtual void OnAttachFragment(Fragment fragment) { }
 
 		protected override void OnCreate(Bundle savedInstanceState)
@@ -218,7 +217,6 @@ namespace Android.Support.V4.App
 						f.Activity = _host;
 						Active.Add(f);
 						_host.OnAttachFragment(f);
-						f.OnCreate(null);
 						break;
 					case Fragment.Created:
 						var container = f.ContainerId == 0 ? null : _host.FindViewById(f.ContainerId) as ViewGroup
@@ -380,9 +378,9 @@ namespace Android.Support.V4.Content
 
 		public Context Context { get; }
 
-		public void StartLoading() => OnStartLoading();
+		internal void StartLoading() => OnStartLoading();
 
-		public void Reset()
+		internal void Reset()
 		{
 			OnReset();
 			Listener = null;

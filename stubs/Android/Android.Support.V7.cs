@@ -15,7 +15,7 @@ namespace Android.Support.V7.App
 	{
 		public ActionBar SupportActionBar { get; private set; }
 
-		/// <summary>The toolbar becomes the action bar: it shows the activity's title and the up arrow.</summary>
+		/// <summary>The toolbar becomes the action bar; it shows the up arrow once that is enabled.</summary>
 		public void SetSupportActionBar(Toolbar toolbar)
 		{
 			SupportActionBar = new ActionBar();
@@ -45,14 +45,16 @@ namespace Android.Support.V7.Widget
 		internal override string Describe() => ActionBar?.HomeAsUp == true ? "[" + (ActionBar.UpIndicator == 0 ? "up" : AppRes.Name(ActionBar.UpIndicator)) + "]" : null;
 	}
 
-	/// <summary>A list whose children are the views of all its adapter's items, bound in order; rebuilt on every change.</summary>
+	/// <summary>A list whose children are the views of all its adapter's items, bound in order; laid out anew after a change.</summary>
 	public class RecyclerView : ViewGroup
 	{
 		public const int NoPosition = -1;
 		readonly List<ViewHolder> _holders = new List<ViewHolder>();
 		readonly RecycledViewPool _pool = new RecycledViewPool();
+		readonly HashSet<int> _changed = new HashSet<int>();
 		Adapter _adapter;
 		LayoutManager _layout;
+		bool _layoutRequested, _full;
 
 		public RecyclerView(Context context) : base(context) { }
 		public RecyclerView(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -62,21 +64,52 @@ namespace Android.Support.V7.Widget
 			if (_adapter != null) _adapter.Owner = null;
 			_adapter = adapter;
 			if (adapter != null) adapter.Owner = this;
-			Rebuild();
+			DataSetChanged();
 		}
 
 		public void SetLayoutManager(LayoutManager layout)
 		{
 			_layout = layout;
-			Rebuild();
+			DataSetChanged();
 		}
 
 		public LayoutManager GetLayoutManager() => _layout;
 		public RecycledViewPool GetRecycledViewPool() => _pool;
 
-		/// <summary>Without a layout manager nothing is laid out. Holders of the old items go to the pool and are reused by type.</summary>
-		internal void Rebuild()
+		/// <summary>Changes are laid out on the next pass of the UI thread, as a requested layout is.</summary>
+		internal void DataSetChanged()
 		{
+			_full = true;
+			RequestLayout();
+		}
+
+		internal void ItemChanged(int position)
+		{
+			_changed.Add(position);
+			RequestLayout();
+		}
+
+		void RequestLayout()
+		{
+			if (_layoutRequested) return;
+			_layoutRequested = true;
+			Device.Enqueue(Layout);
+		}
+
+		/// <summary>Rebinds the changed items, or all of them: the holders go to the pool and are reused by type. Without a layout manager nothing is laid out.</summary>
+		void Layout()
+		{
+			_layoutRequested = false;
+			if (!_full)
+			{
+				foreach (var p in _changed.Where(p => p < _holders.Count))
+					if (_adapter.GetItemViewType(p) == _holders[p].ItemViewType) _adapter.OnBindViewHolder(_holders[p], p);
+					else _full = true;
+				_changed.Clear();
+				if (!_full) return;
+			}
+			_full = false;
+			_changed.Clear();
 			foreach (var h in _holders) { h.Position = NoPosition; _pool.Put(h); }
 			_holders.Clear();
 			RemoveAllViews();
@@ -93,13 +126,6 @@ namespace Android.Support.V7.Widget
 			}
 		}
 
-		internal void Rebind(int position)
-		{
-			if (position < 0 || position >= _holders.Count) return;
-			if (_adapter.GetItemViewType(position) != _holders[position].ItemViewType) Rebuild();
-			else _adapter.OnBindViewHolder(_holders[position], position);
-		}
-
 		internal override string Describe() => _layout?.First > 0 ? "scrolled to " + _layout.First : null;
 
 		public abstract class Adapter : Java.Lang.Object
@@ -111,8 +137,8 @@ namespace Android.Support.V7.Widget
 			public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
 			public abstract void OnBindViewHolder(ViewHolder holder, int position);
 
-			public void NotifyDataSetChanged() => Owner?.Rebuild();
-			public void NotifyItemChanged(int position) => Owner?.Rebind(position);
+			public void NotifyDataSetChanged() => Owner?.DataSetChanged();
+			public void NotifyItemChanged(int position) => Owner?.ItemChanged(position);
 		}
 
 		public abstract class ViewHolder : Java.Lang.Object
@@ -135,28 +161,27 @@ namespace Android.Support.V7.Widget
 		/// <summary>Bound holders no longer shown, by view type, ready for reuse.</summary>
 		public class RecycledViewPool : Java.Lang.Object
 		{
-			readonly Dictionary<int, Stack<ViewHolder>> _scrap = new Dictionary<int, Stack<ViewHolder>>();
+			readonly Dictionary<int, Queue<ViewHolder>> _scrap = new Dictionary<int, Queue<ViewHolder>>();
 
 			public void Clear() => _scrap.Clear();
 
 			internal void Put(ViewHolder holder)
 			{
-				if (!_scrap.TryGetValue(holder.ItemViewType, out var s)) _scrap[holder.ItemViewType] = s = new Stack<ViewHolder>();
-				s.Push(holder);
+				if (!_scrap.TryGetValue(holder.ItemViewType, out var s)) _scrap[holder.ItemViewType] = s = new Queue<ViewHolder>();
+				s.Enqueue(holder);
 			}
 
-			internal ViewHolder Take(int viewType) => _scrap.TryGetValue(viewType, out var s) && s.Count > 0 ? s.Pop() : null;
+			internal ViewHolder Take(int viewType) => _scrap.TryGetValue(viewType, out var s) && s.Count > 0 ? s.Dequeue() : null;
 		}
 	}
 
 	public class LinearLayoutManager : RecyclerView.LayoutManager
 	{
-		public const int Horizontal = 0, Vertical = 1;
+		public const int Vertical = 1;
 
-		public LinearLayoutManager(Context context) : this(context, Vertical, false) { }
-		public LinearLayoutManager(Context context, int orientation, bool reverseLayout) { Orientation = orientation; }
-
-		public int Orientation { get; }
+		/// <summary>The screen print lists the items in order, whatever the orientation.</summary>
+		public LinearLayoutManager(Context context) { }
+		public LinearLayoutManager(Context context, int orientation, bool reverseLayout) { }
 
 		/// <summary>Scrolls so the item at position is the first one shown.</summary>
 		public void ScrollToPositionWithOffset(int position, int offset) => First = position;
@@ -164,8 +189,6 @@ namespace Android.Support.V7.Widget
 
 	public class GridLayoutManager : LinearLayoutManager
 	{
-		public GridLayoutManager(Context context, int spanCount) : base(context) { SpanCount = spanCount; }
-
-		public int SpanCount { get; }
+		public GridLayoutManager(Context context, int spanCount) : base(context) { }
 	}
 }

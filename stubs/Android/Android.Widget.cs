@@ -124,7 +124,7 @@ namespace Android.Widget
 			return true;
 		}
 
-		internal override string Describe() => (Checked ? "[x] " : "[ ] ") + base.Describe();
+		internal override string Describe() => ((Checked ? "[x] " : "[ ] ") + base.Describe()).Trim();
 
 		public class CheckedChangeEventArgs : EventArgs
 		{
@@ -146,7 +146,7 @@ namespace Android.Widget
 		public CheckedTextView(Context context, IAttributeSet attrs) : base(context, attrs) { Checked = (attrs as XmlAttributeSet)?.Get("checked") == "true"; }
 
 		public bool Checked { get; set; }
-		internal override string Describe() => (Checked ? "[x] " : "[ ] ") + base.Describe();
+		internal override string Describe() => ((Checked ? "[x] " : "[ ] ") + base.Describe()).Trim();
 	}
 
 	/// <summary>Shows an image; what it shows is recorded for the screen print.</summary>

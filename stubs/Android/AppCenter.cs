@@ -1,14 +1,6 @@
-// Stand-in for the Microsoft.AppCenter.Analytics package: an event is recorded on the device (Device.AnalyticsHits)
-// instead of being sent to App Center.
-using System.Collections.Generic;
-using System.Linq;
-using Android;
-
+// Stand-in for the Microsoft.AppCenter.Analytics package: the app imports its namespace (LocationDetailFragment)
+// but calls nothing of it, so the stand-in holds the package's entry class with no members.
 namespace Microsoft.AppCenter.Analytics
 {
-	public static class Analytics
-	{
-		public static void TrackEvent(string name, IDictionary<string, string> properties = null) =>
-			Device.RecordHit("event " + name + (properties == null ? "" : " " + string.Join(",", properties.Select(p => p.Key + "=" + p.Value))));
-	}
+	public static class Analytics { }
 }

@@ -42,6 +42,7 @@ namespace Android
 		static int _busy, _http;
 		static long _lastWork;
 		static Exception _crash;
+		static TaskWatch _taskWatch;
 		static bool _connected = true;
 		static int _shownIntents, _shownToasts;
 		static (Activity activity, int code, Action<int, Result, Intent> deliver)? _pendingChooser;
@@ -76,6 +77,7 @@ namespace Android
 				}
 			}) { IsBackground = true, Name = "main" };
 			_thread.Start();
+			_taskWatch = new TaskWatch();
 			System.Diagnostics.DiagnosticListener.AllListeners.Subscribe(new Observer<System.Diagnostics.DiagnosticListener>(l =>
 			{
 				if (l.Name == "HttpHandlerDiagnosticListener")
@@ -85,6 +87,21 @@ namespace Android
 						else if (e.Key.EndsWith("HttpRequestOut.Stop")) { Interlocked.Decrement(ref _http); _lastWork = Environment.TickCount64; }
 					}), n => n.StartsWith("System.Net.Http.HttpRequestOut"));
 			}));
+		}
+
+		/// <summary>Counts the tasks running on the thread pool (Task.Run and the like), from the runtime's task events.</summary>
+		sealed class TaskWatch : System.Diagnostics.Tracing.EventListener
+		{
+			internal static readonly ConcurrentDictionary<object, bool> Running = new ConcurrentDictionary<object, bool>();
+			protected override void OnEventSourceCreated(System.Diagnostics.Tracing.EventSource source)
+			{
+				if (source.Name == "System.Threading.Tasks.TplEventSource") EnableEvents(source, System.Diagnostics.Tracing.EventLevel.Informational, (System.Diagnostics.Tracing.EventKeywords)0x42);
+			}
+			protected override void OnEventWritten(System.Diagnostics.Tracing.EventWrittenEventArgs e)
+			{
+				if (e.EventId == 8 && !OnUiThread) Running[e.Payload[2]] = true;
+				else if (e.EventId == 9) Running.TryRemove(e.Payload[2], out _);
+			}
 		}
 
 		sealed class Observer<T> : IObserver<T>
@@ -128,8 +145,8 @@ namespace Android
 		}
 
 		/// <summary>
-		/// Waits until the UI thread has had nothing to do for a short quiet time and no HTTP request or
-		/// thread-pool work is pending; rethrows an exception that crashed the UI thread meanwhile.
+		/// Waits until the UI thread has had nothing to do for a short quiet time and no HTTP request,
+		/// background task or thread-pool work is pending; rethrows an exception that crashed the UI thread meanwhile.
 		/// </summary>
 		public static void RunUntilIdle(int timeoutMs = 20000)
 		{
@@ -138,7 +155,7 @@ namespace Android
 			while (Environment.TickCount64 < end)
 			{
 				var done = ThreadPool.CompletedWorkItemCount;
-				if (_busy > 0 || _http > 0 || ThreadPool.PendingWorkItemCount > 0 || done != completed)
+				if (_busy > 0 || _http > 0 || !TaskWatch.Running.IsEmpty || ThreadPool.PendingWorkItemCount > 0 || done != completed)
 					_lastWork = Math.Max(_lastWork, Environment.TickCount64);
 				completed = done;
 				if (Environment.TickCount64 - _lastWork >= 150) break;
@@ -210,21 +227,24 @@ namespace Android
 			RunUntilIdle();
 		}
 
-		/// <summary>The back key: cancels a cancelable dialog, else the top activity's OnBackPressed.</summary>
+		/// <summary>The back key: denies an open permission request, cancels a cancelable dialog, else the top activity's OnBackPressed.</summary>
 		public static void Back() => Command(() =>
 		{
-			if (Dialog != null) { if (Dialog.Cancelable) Dialog.Dismiss(); }
+			if (PermissionRequests.Count > 0) Answer(false);
+			else if (Dialog != null) { if (Dialog.Cancelable) Dialog.Dismiss(); }
 			else Top?.OnBackPressed();
 		});
 
 		/// <summary>The toolbar's Up (home) arrow.</summary>
-		public static void Up() => Command(() => Top.DispatchOptionsItemSelected(new MenuItem(Resource.Id.Home, "Up")));
+		public static void Up() => Command(() => Opened().DispatchOptionsItemSelected(new MenuItem(Resource.Id.Home, "Up")));
+
+		static Activity Opened() => Top ?? throw new InvalidOperationException("the app is closed");
 
 		/// <summary>Taps the options menu item with that id name.</summary>
 		public static void TapMenu(string idName) => Command(() =>
 		{
 			var id = AppRes.Id("id", idName);
-			var item = Top.OptionsMenu?.FindItem(id);
+			var item = Opened().OptionsMenu?.FindItem(id);
 			if (item == null) throw new ArgumentException("no menu item " + idName);
 			Top.DispatchOptionsItemSelected(item);
 		});
@@ -267,8 +287,10 @@ namespace Android
 			d.Pick(year, month - 1, day);
 		});
 
-		/// <summary>Answers every open permission request.</summary>
-		public static void GrantPermissions(bool grant = true) => Command(() =>
+		/// <summary>Answers every open permission request (grant false: denies them).</summary>
+		public static void GrantPermissions(bool grant = true) => Command(() => Answer(grant));
+
+		static void Answer(bool grant)
 		{
 			foreach (var r in PermissionRequests.ToList())
 			{
@@ -276,7 +298,7 @@ namespace Android
 				if (grant) Granted.UnionWith(r.Permissions);
 				r.Deliver(r.RequestCode, r.Permissions, r.Permissions.Select(p => grant ? Permission.Granted : Permission.Denied).ToArray());
 			}
-		});
+		}
 
 		/// <summary>Answers the last chooser / get-content request with the file (null: the user cancelled).</summary>
 		public static void ChooserResult(string path) => Command(() =>
@@ -299,7 +321,7 @@ namespace Android
 		static View Find(string idName, int index)
 		{
 			var id = AppRes.Id("id", idName);
-			var found = Visible(Top?.Decor).Where(v => v.Id == id).ElementAtOrDefault(index);
+			var found = Visible(Opened().Decor).Where(v => v.Id == id).ElementAtOrDefault(index);
 			return found ?? throw new ArgumentException("no visible view " + idName + (index > 0 ? "[" + index + "]" : ""));
 		}
 
@@ -321,6 +343,7 @@ namespace Android
 			else
 			{
 				sb.AppendLine("== " + top.Title + " (" + top.GetType().Name + ")");
+				foreach (var item in ((Menu)top.OptionsMenu)?.Items ?? new List<IMenuItem>()) sb.AppendLine("[menu] " + AppRes.Name(item.ItemId) + ": " + item.Title);
 				Print(sb, top.Decor, 0);
 			}
 			if (Dialog != null) sb.AppendLine("[dialog] " + Dialog.Describe());

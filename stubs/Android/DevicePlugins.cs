@@ -1,5 +1,6 @@
 // Stand-in for the device's side of the plugins (no Mono.Android counterpart): push topics, analytics hits and
 // image loads the app made, and the host raising push messages as Firebase would deliver them.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -17,6 +18,13 @@ namespace Android
 		public static List<string> AnalyticsHits { get; } = new List<string>();
 		/// <summary>Image loads, "url -> view id name".</summary>
 		public static List<string> ImageLoads { get; } = new List<string>();
+
+		// h1b needs: Device.Start to use LauncherActivity() too, instead of its own lookup of the MainLauncher activity.
+		/// <summary>The app's activity marked MainLauncher.</summary>
+		internal static Type LauncherActivity() => AppRes.Assembly.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+
+		/// <summary>Runs the action on the UI thread once nothing else is queued there.</summary>
+		internal static void WhenIdle(Action action) => Enqueue(() => { if (_busy > 1) WhenIdle(action); else action(); });
 
 		internal static void RecordHit(string hit)
 		{
@@ -40,8 +48,7 @@ namespace Android
 		/// <summary>The user taps the notification of a push: the launcher activity starts with its data as (string) extras.</summary>
 		public static void RaisePushOpened(IDictionary<string, object> data) => Command(() =>
 		{
-			var launcher = AppRes.Assembly.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
-			var intent = new Intent(Application.Context, launcher).AddFlags(ActivityFlags.NewTask | ActivityFlags.ClearTop | ActivityFlags.SingleTop);
+			var intent = new Intent(Application.Context, LauncherActivity()).AddFlags(ActivityFlags.NewTask | ActivityFlags.ClearTop | ActivityFlags.SingleTop);
 			foreach (var d in data) intent.PutExtra(d.Key, d.Value?.ToString());
 			Application.Context.StartActivity(intent);
 		});

@@ -27,9 +27,9 @@ namespace Plugin.Settings
 	{
 		static Lazy<ISettings> _current = New();
 
-		static Lazy<ISettings> New() => new Lazy<ISettings>(() => new FileSettings(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".zalnenex-settings.json")));
+		static Lazy<ISettings> New() => new Lazy<ISettings>(() => new FileSettings(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create), ".zalnenex-settings.json")));
 
-		/// <summary>The settings of the personal folder as it is on first use in a process (or after a device restart).</summary>
+		/// <summary>The settings in the personal folder (created if missing) as it is on first use in a process or after a device restart.</summary>
 		public static ISettings Current => _current.Value;
 
 		internal static void Reset() => _current = New();
@@ -116,10 +116,10 @@ namespace Plugin.FirebasePushNotification
 		public event EventHandler<FirebasePushNotificationDataEventArgs> OnNotificationReceived;
 		public event EventHandler<FirebasePushNotificationResponseEventArgs> OnNotificationOpened;
 
-		/// <summary>With auto registration a token is issued (a new one on reset); its refresh is raised once the UI thread is free.</summary>
+		/// <summary>With auto registration a token is issued (a new one on reset); its refresh is raised once the UI thread is idle, as Firebase answers later.</summary>
 		public static void Initialize(Context context, bool resetToken, bool createDefaultNotificationChannel = true, bool autoRegistration = true)
 		{
-			if (autoRegistration && (resetToken || Instance.Token == null)) Device.Enqueue(() => Instance.RefreshToken());
+			if (autoRegistration && (resetToken || Instance.Token == null)) Device.WhenIdle(Instance.RefreshToken);
 		}
 
 		/// <summary>Raises OnNotificationOpened when the launch intent carries the data of a tapped notification.</summary>

@@ -54,8 +54,9 @@ namespace ZalneNex.Droid.Source.UI.News.Feed.Views
 			var vh = new NewsItemViewHolder(LayoutInflater.From(parent.Context).Inflate(Resource.Layout.view_news_feed_item, parent, false));
 			vh.ItemView.Click += (s, e) =>
 			{
-				SetSelectedItemId(vh.Item.Id);
-				NewsItemClicked?.Invoke(vh.Item.Id);
+				var id = vh.Item.Id;
+				SetSelectedItemId(id);
+				NewsItemClicked?.Invoke(id);
 			};
 			return vh;
 		}
