@@ -12,14 +12,13 @@ using Android.Widget;
 
 namespace Android.App
 {
-	public enum Result { Canceled = 0, FirstUser = 1, Ok = -1 }
+	public enum Result { Canceled = 0, Ok = -1 }
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ActivityAttribute : Attribute
 	{
 		public string Label { get; set; }
 		public string Theme { get; set; }
-		public string Icon { get; set; }
 		public bool MainLauncher { get; set; }
 		public ScreenOrientation ScreenOrientation { get; set; }
 	}
@@ -29,7 +28,6 @@ namespace Android.App
 	{
 		public string Label { get; set; }
 		public string Theme { get; set; }
-		public string Icon { get; set; }
 	}
 
 	/// <summary>The app's process-wide object; the first one created is the application context.</summary>
@@ -123,7 +121,7 @@ namespace Android.App
 		public void StartActivityForResult(Intent intent, int requestCode) => StartActivityForResult(intent, requestCode, OnActivityResult);
 
 		/// <summary>For fragments: the result goes to the given callback.</summary>
-		internal void StartActivityForResult(Intent intent, int requestCode, Action<int, Result, Intent> deliver) => Start(intent, this, requestCode, deliver);
+		internal void StartActivityForResult(Intent intent, int requestCode, Action<int, Result, Intent> deliver) => Start(intent, requestCode, deliver);
 
 		public void RequestPermissions(string[] permissions, int requestCode) => RequestPermissions(permissions, requestCode, OnRequestPermissionsResult);
 
@@ -143,17 +141,17 @@ namespace Android.App
 			Device.Enqueue(Close);
 		}
 
-		internal static void Start(Intent intent, Activity caller, int requestCode, Action<int, Result, Intent> deliver)
+		internal static void Start(Intent intent, int requestCode, Action<int, Result, Intent> deliver)
 		{
 			if (intent.Component == null)
 			{
 				Device.Intents.Add(intent);
-				if (deliver != null) Device.AwaitChooser(caller, requestCode, deliver);
+				if (deliver != null) Device.AwaitChooser(requestCode, deliver);
 			}
-			else Device.Enqueue(() => Launch(intent, caller, requestCode, deliver));
+			else Device.Enqueue(() => Launch(intent, requestCode, deliver));
 		}
 
-		internal static void Launch(Intent intent, Activity caller, int requestCode, Action<int, Result, Intent> deliver)
+		internal static void Launch(Intent intent, int requestCode, Action<int, Result, Intent> deliver)
 		{
 			var activity = (Activity)Activator.CreateInstance(intent.Component);
 			activity.Intent = intent;
@@ -180,11 +178,8 @@ namespace Android.App
 			Pause();
 			Device.Activities.Remove(this);
 			var below = Device.Top;
-			if (wasTop && below != null)
-			{
-				if (!below._started) { below.OnRestart(); below.StartUp(); }
-			}
-			if (_deliver != null) _deliver(_requestCode, _resultCode, _resultData);
+			if (wasTop && below != null && !below._started) { below.OnRestart(); below.StartUp(); }
+			_deliver?.Invoke(_requestCode, _resultCode, _resultData);
 			if (wasTop) below?.Resume();
 			Stop();
 			IsDestroyed = true;
@@ -205,11 +200,8 @@ namespace Android.App
 		internal string TitleText;
 		internal bool Cancelable = true;
 
-		public void SetTitle(string title) => TitleText = title;
-		public void SetCancelable(bool flag) => Cancelable = flag;
 		public void Show() { if (!Device.Dialogs.Contains(this)) Device.Dialogs.Add(this); }
-		public void Dismiss() => Device.Dialogs.Remove(this);
-		public void Cancel() => Dismiss();
+		internal void Dismiss() => Device.Dialogs.Remove(this);
 
 		internal virtual string Describe() => TitleText;
 		internal virtual void Press(string button) => throw new ArgumentException("no button " + button);
@@ -242,7 +234,6 @@ namespace Android.App
 			public Builder(Context context) { _dialog = new AlertDialog(context); }
 			public Builder SetTitle(string title) { _dialog.TitleText = title; return this; }
 			public Builder SetMessage(string message) { _dialog.Message = message; return this; }
-			public Builder SetCancelable(bool cancelable) { _dialog.Cancelable = cancelable; return this; }
 			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { _dialog.Buttons[0] = (text, handler); return this; }
 			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { _dialog.Buttons[1] = (text, handler); return this; }
 			public AlertDialog Create() => _dialog;

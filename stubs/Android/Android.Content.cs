@@ -14,7 +14,6 @@ using Android.Content.Res;
 using Android.Database;
 using Android.OS;
 using Android.Util;
-using Android.Views;
 
 namespace Android
 {
@@ -157,7 +156,7 @@ namespace Android.Content
 		public Permission CheckSelfPermission(string permission) => Device.Granted.Contains(permission) ? Permission.Granted : Permission.Denied;
 
 		/// <summary>Starts the intent's activity, or hands an intent without component to the outside (recorded).</summary>
-		public virtual void StartActivity(Intent intent) => Activity.Start(intent, this as Activity, -1, null);
+		public virtual void StartActivity(Intent intent) => Activity.Start(intent, -1, null);
 
 		public Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
 		{
@@ -165,7 +164,6 @@ namespace Android.Content
 			Device.Receivers.Add(receiver);
 			return null;
 		}
-
 	}
 
 	[Flags]
@@ -302,7 +300,7 @@ namespace Android.Database
 
 namespace Android.Content.Res
 {
-	public enum Orientation { Undefined = 0, Portrait = 1, Landscape = 2, Square = 3 }
+	public enum Orientation { Portrait = 1, Landscape = 2 }
 
 	public class Configuration : Java.Lang.Object
 	{
@@ -331,10 +329,10 @@ namespace Android.Content.PM
 {
 	public enum Permission { Denied = -1, Granted = 0 }
 
-	public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, User = 2, Behind = 3, Sensor = 4, Nosensor = 5, SensorLandscape = 6, SensorPortrait = 7, FullSensor = 10, Locked = 14 }
+	public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, Behind = 3 }
 
 	[Flags]
-	public enum PackageInfoFlags { Activities = 1, MetaData = 128 }
+	public enum PackageInfoFlags { }
 
 	public class PackageInfo : Java.Lang.Object
 	{

@@ -31,7 +31,7 @@ namespace Android.Net
 		public static Uri Parse(string uriString) => new Uri(uriString);
 		public static Uri FromFile(Java.IO.File file) => new Uri(new System.Uri(file.AbsolutePath).AbsoluteUri);
 
-		public string Scheme
+		internal string Scheme
 		{
 			get
 			{
@@ -224,7 +224,7 @@ namespace Android.Util
 		public float ScaledDensity => 2f;
 	}
 
-	public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2, Pt = 3, In = 4, Mm = 5 }
+	public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2 }
 
 	public static class TypedValue
 	{
@@ -232,27 +232,20 @@ namespace Android.Util
 		{
 			ComplexUnitType.Dip => value * metrics.Density,
 			ComplexUnitType.Sp => value * metrics.ScaledDensity,
-			ComplexUnitType.Pt => value * 160 * metrics.Density / 72,
-			ComplexUnitType.In => value * 160 * metrics.Density,
-			ComplexUnitType.Mm => value * 160 * metrics.Density / 25.4f,
 			_ => value
 		};
 	}
 
 	[Flags]
-	public enum Base64Flags { Default = 0, NoPadding = 1, NoWrap = 2, Crlf = 4, UrlSafe = 8 }
+	public enum Base64Flags { Default = 0 }
 
 	public static class Base64
 	{
-		/// <summary>Base64 as Android writes it: lines of 76 characters ending in \n unless NoWrap.</summary>
+		/// <summary>Base64 as Android's Default writes it: lines of 76 characters, each ending in \n.</summary>
 		public static string EncodeToString(byte[] input, Base64Flags flags)
 		{
 			var s = Convert.ToBase64String(input);
-			if (flags.HasFlag(Base64Flags.NoPadding)) s = s.TrimEnd('=');
-			if (flags.HasFlag(Base64Flags.UrlSafe)) s = s.Replace('+', '-').Replace('/', '_');
-			if (flags.HasFlag(Base64Flags.NoWrap) || s.Length == 0) return s;
-			var nl = flags.HasFlag(Base64Flags.Crlf) ? "\r\n" : "\n";
-			return string.Concat(Enumerable.Range(0, (s.Length + 75) / 76).Select(i => s.Substring(i * 76, Math.Min(76, s.Length - i * 76)) + nl));
+			return string.Concat(Enumerable.Range(0, (s.Length + 75) / 76).Select(i => s.Substring(i * 76, Math.Min(76, s.Length - i * 76)) + "\n"));
 		}
 	}
 }

@@ -29,7 +29,7 @@ namespace Android.OS
 		public Java.Lang.Object GetParcelable(string key) => Get<Java.Lang.Object>(key, null);
 	}
 
-	public enum BuildVersionCodes { Lollipop = 21, M = 23, N = 24, O = 26, P = 28 }
+	public enum BuildVersionCodes { P = 28 }
 
 	public static class Build
 	{

@@ -12,7 +12,7 @@ using Java.Lang;
 
 namespace Android.Text
 {
-	public enum SpanTypes { InclusiveExclusive = 17, InclusiveInclusive = 18, ExclusiveExclusive = 33, ExclusiveInclusive = 34 }
+	public enum SpanTypes { ExclusiveExclusive = 33 }
 
 	public interface ISpanned : ICharSequence { }
 	public interface ISpannable : ISpanned

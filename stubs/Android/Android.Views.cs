@@ -60,7 +60,6 @@ namespace Android.Views
 		public int Id { get; set; }
 		public ViewStates Visibility { get; set; }
 		public bool Enabled { get; set; } = true;
-		public bool Selected { get; set; }
 		public bool Clickable { get; set; }
 		public bool LongClickable { get; set; }
 		public Java.Lang.Object Tag { get; set; }
@@ -84,14 +83,14 @@ namespace Android.Views
 		public event EventHandler Click { add { _click += value; Clickable = true; } remove => _click -= value; }
 		public event EventHandler<LongClickEventArgs> LongClick { add { _longClick += value; LongClickable = true; } remove => _longClick -= value; }
 
-		public virtual bool PerformClick()
+		internal virtual bool PerformClick()
 		{
 			if (_click == null) return false;
 			_click(this, EventArgs.Empty);
 			return true;
 		}
 
-		public bool PerformLongClick()
+		internal bool PerformLongClick()
 		{
 			if (_longClick == null) return false;
 			var args = new LongClickEventArgs(true);
@@ -292,7 +291,7 @@ namespace Android.Views
 	}
 
 	[Flags]
-	public enum WindowManagerFlags { KeepScreenOn = 0x80, Fullscreen = 0x400, DrawsSystemBarBackgrounds = unchecked((int)0x80000000) }
+	public enum WindowManagerFlags { DrawsSystemBarBackgrounds = unchecked((int)0x80000000) }
 
 	/// <summary>The activity's window: its background and flags.</summary>
 	public class Window : Java.Lang.Object
@@ -316,7 +315,7 @@ namespace Android.Views
 namespace Android.Views.InputMethods
 {
 	[Flags]
-	public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
+	public enum HideSoftInputFlags { None = 0 }
 
 	/// <summary>The soft keyboard; it is hidden for a window token of an attached view.</summary>
 	public class InputMethodManager : Java.Lang.Object

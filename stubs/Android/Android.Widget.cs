@@ -2,8 +2,6 @@
 // checkable views, images (recorded), progress bars, the layout containers, DatePicker and Toast (on the device).
 using System;
 using Android.Content;
-using Android.Graphics;
-using Android.Graphics.Drawables;
 using Android.Text;
 using Android.Util;
 using Android.Views;
@@ -64,9 +62,6 @@ namespace Android.Widget
 			}
 		}
 
-		public void SetText(string text, BufferType type) => Text = text;
-		public void SetText(ICharSequence text, BufferType type) => TextFormatted = text;
-		public void SetText(int resid) => Text = Resources.GetString(resid);
 		public string Hint { get; set; }
 		public string Error { get; set; }
 
@@ -75,8 +70,6 @@ namespace Android.Widget
 			var t = Text.Length > 0 ? Text : null;
 			return Error != null ? (t + " !" + Error).Trim() : t;
 		}
-
-		public enum BufferType { Normal = 0, Spannable = 1, Editable = 2 }
 	}
 
 	/// <summary>A text field: the host types into it, which sets Text.</summary>
@@ -117,7 +110,7 @@ namespace Android.Widget
 
 		public void Toggle() => Checked = !Checked;
 
-		public override bool PerformClick()
+		internal override bool PerformClick()
 		{
 			Toggle();
 			base.PerformClick();
@@ -155,11 +148,9 @@ namespace Android.Widget
 		public ImageView(Context context) : base(context) { }
 		public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-		/// <summary>What is shown: a bitmap's size, a drawable's name, or what an image loader put there.</summary>
+		/// <summary>What is shown, as an image loader put it there (its source).</summary>
 		internal string Image { get; set; }
 
-		public void SetImageBitmap(Bitmap bm) => Image = bm == null ? null : "bitmap " + bm.Width + "x" + bm.Height;
-		public void SetImageResource(int resId) => Image = "@drawable/" + AppRes.Name(resId);
 		internal override string Describe() => Image == null ? null : "<" + Image + ">";
 	}
 
@@ -188,7 +179,7 @@ namespace Android.Widget
 		}
 	}
 
-	public enum ToastLength { Short = 0, Long = 1 }
+	public enum ToastLength { Short = 0 }
 
 	/// <summary>A short message; shown ones go to Device.Toasts.</summary>
 	public class Toast : Java.Lang.Object

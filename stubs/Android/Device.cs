@@ -45,7 +45,7 @@ namespace Android
 		static TaskWatch _taskWatch;
 		static bool _connected = true;
 		static int _shownIntents, _shownToasts;
-		static (Activity activity, int code, Action<int, Result, Intent> deliver)? _pendingChooser;
+		static (int code, Action<int, Result, Intent> deliver)? _pendingChooser;
 		internal static readonly List<BroadcastReceiver> Receivers = new List<BroadcastReceiver>();
 		internal static readonly HashSet<string> Granted = new HashSet<string>();
 
@@ -191,7 +191,7 @@ namespace Android
 				var launcher = app.GetType().Assembly.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
 				var intent = new Intent(app, launcher);
 				intent.SetAction(Intent.ActionMain);
-				Activity.Launch(intent, null, -1, null);
+				Activity.Launch(intent, -1, null);
 			});
 			RunUntilIdle();
 		}
@@ -200,32 +200,20 @@ namespace Android
 		public static bool Connected
 		{
 			get => _connected;
-			set
+			set => Command(() =>
 			{
-				Run(() =>
-				{
-					_connected = value;
-					Broadcast(new Intent(Android.Net.ConnectivityManager.ConnectivityAction));
-				});
-				RunUntilIdle();
-			}
-		}
-
-		internal static void Broadcast(Intent intent)
-		{
-			foreach (var r in Receivers.ToList())
-				if (r.Filter.Actions.Contains(intent.Action)) r.OnReceive(Application.Context, intent);
-		}
-
-		public static void SetPosition(double latitude, double longitude)
-		{
-			Run(() =>
-			{
-				Position = (latitude, longitude);
-				Android.Locations.LocationManager.Moved();
+				_connected = value;
+				foreach (var r in Receivers.Where(r => r.Filter.Actions.Contains(Android.Net.ConnectivityManager.ConnectivityAction)).ToList())
+					r.OnReceive(Application.Context, new Intent(Android.Net.ConnectivityManager.ConnectivityAction));
 			});
-			RunUntilIdle();
 		}
+
+		/// <summary>Moves the device; location listeners get the new position.</summary>
+		public static void SetPosition(double latitude, double longitude) => Command(() =>
+		{
+			Position = (latitude, longitude);
+			Android.Locations.LocationManager.Moved();
+		});
 
 		/// <summary>The back key: denies an open permission request, cancels a cancelable dialog, else the top activity's OnBackPressed.</summary>
 		public static void Back() => Command(() =>
@@ -273,7 +261,7 @@ namespace Android
 			e.Text = text;
 		});
 
-		/// <summary>Presses a button of the open dialog: "positive", "negative", "neutral" or its text.</summary>
+		/// <summary>Presses a button of the open dialog: "positive", "negative" or its text.</summary>
 		public static void PressDialogButton(string button) => Command(() =>
 		{
 			if (Dialog == null) throw new InvalidOperationException("no dialog open");
@@ -305,12 +293,11 @@ namespace Android
 		{
 			var p = _pendingChooser ?? throw new InvalidOperationException("no chooser open");
 			_pendingChooser = null;
-			var data = path == null ? null : new Intent();
-			if (data != null) data.SetData(Android.Net.Uri.FromFile(new Java.IO.File(System.IO.Path.GetFullPath(path))));
+			var data = path == null ? null : new Intent().SetData(Android.Net.Uri.FromFile(new Java.IO.File(path)));
 			p.deliver(p.code, path == null ? Result.Canceled : Result.Ok, data);
 		});
 
-		internal static void AwaitChooser(Activity activity, int code, Action<int, Result, Intent> deliver) => _pendingChooser = (activity, code, deliver);
+		internal static void AwaitChooser(int code, Action<int, Result, Intent> deliver) => _pendingChooser = (code, deliver);
 
 		static void Command(Action action)
 		{
@@ -330,8 +317,15 @@ namespace Android
 			if (v == null || v.Visibility != ViewStates.Visible) yield break;
 			yield return v;
 			if (v is ViewGroup g)
-				for (int i = 0; i < g.ChildCount; i++)
-					foreach (var c in Visible(g.GetChildAt(i))) yield return c;
+				foreach (var child in Shown(g))
+					foreach (var c in Visible(child)) yield return c;
+		}
+
+		/// <summary>The children one sees: a FrameLayout stacks them, so only its top child that shows anything.</summary>
+		static IEnumerable<View> Shown(ViewGroup g)
+		{
+			var children = Enumerable.Range(0, g.ChildCount).Select(g.GetChildAt).Where(c => c.Visibility == ViewStates.Visible);
+			return g is FrameLayout ? children.Where(c => !(c is ViewGroup cg) || Shown(cg).Any()).TakeLast(1) : children;
 		}
 
 		/// <summary>A short text print of the screen: title, visible views, dialog, new toasts and intents.</summary>
@@ -343,10 +337,10 @@ namespace Android
 			else
 			{
 				sb.AppendLine("== " + top.Title + " (" + top.GetType().Name + ")");
-				foreach (var item in ((Menu)top.OptionsMenu)?.Items ?? new List<IMenuItem>()) sb.AppendLine("[menu] " + AppRes.Name(item.ItemId) + ": " + item.Title);
+				foreach (var item in ((Menu)top.OptionsMenu)?.Items ?? Enumerable.Empty<IMenuItem>()) sb.AppendLine("[menu] " + AppRes.Name(item.ItemId) + ": " + item.Title);
 				Print(sb, top.Decor, 0);
 			}
-			if (Dialog != null) sb.AppendLine("[dialog] " + Dialog.Describe());
+			if (Dialog != null) sb.AppendLine("[dialog] " + System.Text.RegularExpressions.Regex.Replace(Dialog.Describe() ?? "", @"\s*\n\s*", " / "));
 			foreach (var t in Toasts.Skip(_shownToasts)) sb.AppendLine("[toast] " + t);
 			foreach (var i in Intents.Skip(_shownIntents)) sb.AppendLine("[intent] " + i);
 			foreach (var p in PermissionRequests) sb.AppendLine("[permission] " + p);
@@ -368,7 +362,7 @@ namespace Android
 				depth++;
 			}
 			if (v is ViewGroup g)
-				for (int i = 0; i < g.ChildCount; i++) Print(sb, g.GetChildAt(i), depth);
+				foreach (var child in Shown(g)) Print(sb, child, depth);
 		}
 	}
 }

@@ -49,19 +49,11 @@ namespace Java.Lang
 
 namespace Android.Runtime
 {
-	public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+	public enum JniHandleOwnership { DoNotTransfer = 0 }
 
 	/// <summary>Marks an int parameter as carrying a generated enum.</summary>
 	[AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
 	public sealed class GeneratedEnumAttribute : Attribute { }
-
-	/// <summary>The Java name a managed type or member is registered under.</summary>
-	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Constructor)]
-	public sealed class RegisterAttribute : Attribute
-	{
-		public RegisterAttribute(string name) { Name = name; }
-		public string Name { get; }
-	}
 }
 
 namespace Java.Lang
