@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Threading.Tasks;
+using System.Threading;
 
 namespace ZalneNex.Example
 {
@@ -14,10 +14,10 @@ namespace ZalneNex.Example
 		private readonly Process _process;
 		public string Url { get; }
 
-		public Backend(Action<string> output = null)
+		public Backend(Action<string> output = null, int port = 0)
 		{
 			var dll = Path.Combine(AppContext.BaseDirectory, "ZalneNex.Backend.dll");
-			_process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" 0")
+			_process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" {port}")
 			{
 				RedirectStandardOutput = true,
 				RedirectStandardError = true,
@@ -27,11 +27,12 @@ namespace ZalneNex.Example
 			_process.BeginErrorReadLine();
 			var first = _process.StandardOutput.ReadLine() ?? throw new InvalidOperationException("backend stand-in did not start");
 			Url = first.Substring(first.IndexOf("http", StringComparison.Ordinal));
-			Task.Run(() =>
+			// A thread, not a pool task: the device counts running tasks as work still to wait for.
+			new Thread(() =>
 			{
 				string line;
 				while ((line = _process.StandardOutput.ReadLine()) != null) output?.Invoke(line);
-			});
+			}) { IsBackground = true }.Start();
 			Environment.SetEnvironmentVariable("ZALNENEX_API_URL", Url);
 		}
 

@@ -13,7 +13,7 @@ namespace ZalneNex.Example
 	/// </summary>
 	public static class Program
 	{
-		private const string Help = "commands: tap ID [N] | longtap ID [N] | type ID TEXT | back | up | menu ID | button positive|negative|TEXT"
+		private const string Help = "commands: tap ID [N] | longtap ID [N] | touch ID LETTER | type ID TEXT | back | up | menu ID | button positive|negative|TEXT"
 			+ " | date Y M D | pick PATH | grant | deny | net on|off | pos LAT LON | push [opened|received] KEY=VALUE... | token | help | quit";
 
 		public static void Main(string[] args)
@@ -46,6 +46,7 @@ namespace ZalneNex.Example
 			{
 				case "tap": Device.Tap(w[1], Index(2)); break;
 				case "longtap": Device.LongTap(w[1], Index(2)); break;
+				case "touch": Device.Touch(w[1], (char.ToUpper(w[2][0]) - 'A' + .5f) / 26); break;
 				case "type": Device.Type(w[1], line.Split(' ', 3).ElementAtOrDefault(2) ?? ""); break;
 				case "back": Device.Back(); break;
 				case "up": Device.Up(); break;

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Threading.Tasks;
+using Android;
 using Xunit;
 using ZalneNex.Shared.Services;
 
@@ -17,6 +18,32 @@ namespace ZalneNex.Tests
 
 			Assert.Equal(8, (await data.GetLocations()).Count);
 			Assert.Equal("Nur im Cache", Assert.Single(await data.GetSuppliers()).Title);
+		}
+
+		[Fact]
+		public void TheFormValidatorsMarkTheFieldsAndBlockTheSend()
+		{
+			TestApp.Start();
+			Device.Tap("main_appointment");
+			Device.Type("endCustomerEmailText", "erika@");
+			var sent = TestApp.BackendOutput.Count;
+			Device.Tap("sendBtn");
+			var screen = TestApp.Screen();
+			Assert.Contains("!Erforderliches Feld\n  endCustomerFirstNameText", screen);
+			Assert.Contains("!Falsches Format\n  endCustomerEmailText", screen);
+			Assert.Null(Device.Dialog);
+			Assert.Equal(sent, TestApp.BackendOutput.Count);
+
+			ServiceLocator.GetService<SettingsService>().UserNumber = "100234";
+			Device.Back();
+			Device.Tap("main_settings");
+			Device.Tap("login");
+			Device.Type("username", "demo");
+			Device.Type("password", "demo123");
+			Device.Type("number", "12a");
+			Device.Tap("login");
+			Assert.Contains("!Falsches Format\n  number: [12a]", TestApp.Screen());
+			Assert.False(ServiceLocator.GetService<AuthService>().IsLoggedIn);
 		}
 	}
 }

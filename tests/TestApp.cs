@@ -22,7 +22,12 @@ namespace ZalneNex.Tests
 	{
 		private static BackendStandIn _backend;
 
+		static TestApp() => AppDomain.CurrentDomain.ProcessExit += (s, e) => _backend?.Dispose();
+
 		public static string Home { get; private set; }
+
+		/// <summary>What the backend stand-in printed (each appointment request as a JSON line).</summary>
+		public static System.Collections.Concurrent.ConcurrentQueue<string> BackendOutput { get; } = new();
 
 		public static void Start(bool backend = true, bool tablet = false)
 		{
@@ -37,11 +42,12 @@ namespace ZalneNex.Tests
 			ServiceLocator.Initialize(false);
 		}
 
-		/// <summary>Restarts the backend stand-in, so every video link it gave before expires.</summary>
+		/// <summary>Restarts the backend stand-in on its port, so every video link it gave before expires.</summary>
 		public static void RestartBackend()
 		{
-			_backend?.Dispose();
-			_backend = new BackendStandIn();
+			var port = new Uri(_backend.Url).Port;
+			_backend.Dispose();
+			_backend = new BackendStandIn(BackendOutput.Enqueue, port);
 		}
 
 		private static void UseBackend(bool backend)
@@ -51,7 +57,7 @@ namespace ZalneNex.Tests
 			Home = Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify)).FullName;
 			if (backend)
 			{
-				_backend ??= new BackendStandIn();
+				_backend ??= new BackendStandIn(BackendOutput.Enqueue);
 				Environment.SetEnvironmentVariable("ZALNENEX_API_URL", _backend.Url);
 			}
 			else
@@ -62,8 +68,8 @@ namespace ZalneNex.Tests
 				l.Stop();
 				Environment.SetEnvironmentVariable("ZALNENEX_API_URL", $"http://127.0.0.1:{port}/rpc");
 			}
-			foreach (var name in new[] { "registered", "initialized" })
-				typeof(ServiceLocator).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			typeof(Plugin.Settings.CrossSettings).GetMethod("Reset", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+			typeof(ServiceLocator).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		}
 
 		public static string Screen() => Device.Render();

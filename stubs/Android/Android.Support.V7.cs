@@ -126,7 +126,11 @@ namespace Android.Support.V7.Widget
 			}
 		}
 
-		internal override string Describe() => _layout?.First > 0 ? "scrolled to " + _layout.First : null;
+		internal override string Describe()
+		{
+			var d = new[] { _layout is GridLayoutManager g ? g.Span + " columns" : null, _layout?.First > 0 ? "scrolled to " + _layout.First : null }.Where(s => s != null);
+			return d.Any() ? string.Join(", ", d) : null;
+		}
 
 		public abstract class Adapter : Java.Lang.Object
 		{
@@ -189,6 +193,7 @@ namespace Android.Support.V7.Widget
 
 	public class GridLayoutManager : LinearLayoutManager
 	{
-		public GridLayoutManager(Context context, int spanCount) : base(context) { }
+		public GridLayoutManager(Context context, int spanCount) : base(context) { Span = spanCount; }
+		internal readonly int Span;
 	}
 }

@@ -111,6 +111,7 @@ namespace Android.Views
 		public void SetWillNotDraw(bool willNotDraw) => WillNotDraw = willNotDraw;
 		protected void SetMeasuredDimension(int measuredWidth, int measuredHeight) { MeasuredWidth = measuredWidth; MeasuredHeight = measuredHeight; }
 		protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec) => SetMeasuredDimension(MeasureSpec.GetSize(widthMeasureSpec), MeasureSpec.GetSize(heightMeasureSpec));
+		internal void Measure(int widthMeasureSpec, int heightMeasureSpec) => OnMeasure(widthMeasureSpec, heightMeasureSpec);
 		protected virtual void OnDraw(Canvas canvas) { }
 		public virtual bool OnTouchEvent(MotionEvent e) => IsClickable && PerformClick();
 

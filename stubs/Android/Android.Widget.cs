@@ -12,7 +12,9 @@ namespace Android.Widget
 	public class LinearLayout : ViewGroup
 	{
 		public LinearLayout(Context context) : base(context) { }
-		public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { Vertical = (attrs as XmlAttributeSet)?.Get("orientation") == "vertical"; }
+		/// <summary>android:orientation; horizontal (side by side) unless vertical.</summary>
+		internal bool Vertical { get; }
 	}
 
 	public class FrameLayout : ViewGroup
@@ -78,7 +80,7 @@ namespace Android.Widget
 		public EditText(Context context) : base(context) { }
 		public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-		internal override string Describe() => "[" + (Text.Length > 0 ? Text : Hint == null ? "" : "(" + Hint + ")") + "]" + (Error != null ? " !" + Error : "");
+		internal override string Describe() => "[" + (Text.Length > 0 ? Text : Hint == null ? "" : "(" + Hint + ")") + "]" + (Enabled ? "" : " (read-only)") + (Error != null ? " !" + Error : "");
 	}
 
 	public class Button : TextView
@@ -146,9 +148,9 @@ namespace Android.Widget
 	public class ImageView : View
 	{
 		public ImageView(Context context) : base(context) { }
-		public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { Image = (attrs as XmlAttributeSet)?.Get("src")?.Split('/')[^1]; }
 
-		/// <summary>What is shown, as an image loader put it there (its source).</summary>
+		/// <summary>What is shown: the layout's android:src drawable, or what an image loader put there (its source).</summary>
 		internal string Image { get; set; }
 
 		internal override string Describe() => Image == null ? null : "<" + Image + ">";

@@ -40,7 +40,7 @@ namespace Android
 		static readonly Looper _looper = new Looper();
 		static readonly Thread _thread;
 		static int _busy, _http;
-		static long _lastWork;
+		static long _lastWork, _since;
 		static Exception _crash;
 		static TaskWatch _taskWatch;
 		static bool _connected = true;
@@ -92,14 +92,15 @@ namespace Android
 		/// <summary>Counts the tasks running on the thread pool (Task.Run and the like), from the runtime's task events.</summary>
 		sealed class TaskWatch : System.Diagnostics.Tracing.EventListener
 		{
-			internal static readonly ConcurrentDictionary<object, bool> Running = new ConcurrentDictionary<object, bool>();
+			/// <summary>Task id -> when it started.</summary>
+			internal static readonly ConcurrentDictionary<object, long> Running = new ConcurrentDictionary<object, long>();
 			protected override void OnEventSourceCreated(System.Diagnostics.Tracing.EventSource source)
 			{
 				if (source.Name == "System.Threading.Tasks.TplEventSource") EnableEvents(source, System.Diagnostics.Tracing.EventLevel.Informational, (System.Diagnostics.Tracing.EventKeywords)0x42);
 			}
 			protected override void OnEventWritten(System.Diagnostics.Tracing.EventWrittenEventArgs e)
 			{
-				if (e.EventId == 8 && !OnUiThread) Running[e.Payload[2]] = true;
+				if (e.EventId == 8 && !OnUiThread) Running[e.Payload[2]] = Environment.TickCount64;
 				else if (e.EventId == 9) Running.TryRemove(e.Payload[2], out _);
 			}
 		}
@@ -151,13 +152,11 @@ namespace Android
 		public static void RunUntilIdle(int timeoutMs = 20000)
 		{
 			var end = Environment.TickCount64 + timeoutMs;
-			long completed = -1;
 			while (Environment.TickCount64 < end)
 			{
-				var done = ThreadPool.CompletedWorkItemCount;
-				if (_busy > 0 || _http > 0 || !TaskWatch.Running.IsEmpty || ThreadPool.PendingWorkItemCount > 0 || done != completed)
+				// Neither the pool's completed-item count nor tasks begun before the last command: a test host's own work never rests.
+				if (_busy > 0 || _http > 0 || TaskWatch.Running.Values.Any(t => t >= _since) || ThreadPool.PendingWorkItemCount > 0)
 					_lastWork = Math.Max(_lastWork, Environment.TickCount64);
-				completed = done;
 				if (Environment.TickCount64 - _lastWork >= 150) break;
 				Thread.Sleep(10);
 			}
@@ -180,6 +179,7 @@ namespace Android
 		/// <summary>Runs App.OnCreate and starts the activity marked MainLauncher.</summary>
 		public static void Start(Application app, bool tablet = false)
 		{
+			_since = Environment.TickCount64;
 			Run(() =>
 			{
 				Activities.Clear(); Intents.Clear(); Toasts.Clear(); PermissionRequests.Clear(); Receivers.Clear(); Granted.Clear(); Android.Locations.LocationManager.Listeners.Clear();
@@ -254,6 +254,14 @@ namespace Android
 			v.PerformLongClick();
 		});
 
+		/// <summary>Touches the index-th visible view with that id name at y, a fraction (0..1) of its height, once laid out on the screen.</summary>
+		public static void Touch(string idName, float y, int index = 0) => Command(() =>
+		{
+			var v = Find(idName, index);
+			v.Measure(View.MeasureSpec.MakeMeasureSpec(Tablet ? 2560 : 1080, MeasureSpecMode.AtMost), View.MeasureSpec.MakeMeasureSpec(Tablet ? 1600 : 1920, MeasureSpecMode.Exactly));
+			v.OnTouchEvent(new MotionEvent(0, y * v.MeasuredHeight));
+		});
+
 		/// <summary>Replaces the text of the index-th visible view with that id name, as typing does.</summary>
 		public static void Type(string idName, string text, int index = 0) => Command(() =>
 		{
@@ -301,6 +309,7 @@ namespace Android
 
 		static void Command(Action action)
 		{
+			_since = Environment.TickCount64;
 			Run(action);
 			RunUntilIdle();
 		}
@@ -354,7 +363,9 @@ namespace Android
 			if (v.Visibility != ViewStates.Visible) return;
 			var name = v.Id > 0 ? AppRes.Name(v.Id) : null;
 			var text = v.Describe();
-			if (text != null || (name != null && v.IsClickable))
+			// Marked by id name too: side-by-side panes (a horizontal LinearLayout's groups) and bare markers (a selection indicator).
+			var pane = v is ViewGroup && v.Parent is LinearLayout { Vertical: false } row && Shown(row).Count(c => c is ViewGroup) > 1;
+			if (text != null || (name != null && (v.IsClickable || pane || v.GetType() == typeof(View))))
 			{
 				text = text?.Replace("\n", " / ");
 				if (text?.Length > 90) text = text.Substring(0, 87) + "...";

@@ -208,8 +208,7 @@ static class Program
 		var copy = p.DeepClone();
 		foreach (var a in copy["attachments"]?.AsArray() ?? new JsonArray())
 		{
-			var data = (string)a["data"] ?? "";
-			a["data"] = $"<{data.Length / 4 * 3 - data.Length + data.TrimEnd('=').Length} bytes base64>";
+			a["data"] = $"<{Convert.FromBase64String((string)a["data"] ?? "").Length} bytes base64>";
 		}
 		var entry = new JsonObject { ["received"] = DateTimeOffset.Now.ToString("o"), ["accepted"] = accepted, ["request"] = copy };
 		lock (Appointments)

@@ -76,12 +76,14 @@ namespace ZalneNex.Shared.Services
         }
 
         /// <summary>
-        /// The status code of a HEAD request; ServiceUnavailable when no answer came.
+        /// The status code of a HEAD request; ServiceUnavailable when no answer came. A link on the
+        /// backend's host (Constants.ApiUrl) is asked of the backend in use.
         /// </summary>
         public async Task<HttpStatusCode> HeadRequest(string url)
         {
             try
             {
+                url = url.Replace(new Uri(Constants.ApiUrl).GetLeftPart(UriPartial.Authority), new Uri(this.url).GetLeftPart(UriPartial.Authority));
                 using (var response = await client.SendAsync(new HttpRequestMessage(HttpMethod.Head, url)))
                 {
                     return response.StatusCode;

@@ -103,8 +103,7 @@ namespace ZalneNex.Shared.ViewModels
             }
         }
         /// <summary>
-        /// async void: the save is not awaited by SaveChanges, so it runs concurrently with the
-        /// steps after it.
+        /// async void: callers cannot await the save.
         /// </summary>
         public async void RemoveFlaggedArticles()
         {
@@ -124,19 +123,19 @@ namespace ZalneNex.Shared.ViewModels
         }
 
         /// <summary>
-        /// Order: flagged articles leave the commission, the remaining rows commit their edits,
-        /// then the edited title is written back. Property change is raised by hand because the
-        /// Commission reference itself stays the same.
+        /// Order: the remaining rows commit their edits, the edited title is written back, then
+        /// flagged articles leave the commission and the lists are saved. Property change is raised
+        /// by hand because the Commission reference itself stays the same.
         /// </summary>
         public void SaveChanges()
         {
-            RemoveFlaggedArticles();
             foreach(ScannedArticleViewModel sa in Articles)
             {
                 sa.AcceptChanges();
             }
 
             Commission.Title = CurrentCommissionTitle;
+            RemoveFlaggedArticles();
             RaisePropertyChanged("Commission");
         }
 

@@ -17,11 +17,11 @@ namespace ZalneNex.Shared.ViewModels
         string filterLabel;
 
         /// <summary>
-        /// Brands are added to the existing list, so calling this again without clearing it puts
-        /// duplicates into Suppliers.
+        /// Replaces the brands in Suppliers with those of the given videos.
         /// </summary>
         public void Load(IEnumerable<Video> videos)
         {
+            Suppliers.Clear();
             foreach(var videoName in videos.Select(v => v.Brand).Distinct().OrderBy(o => o))
             {
                 Suppliers.Add(new VideoSupplierViewModel() { Name = videoName });

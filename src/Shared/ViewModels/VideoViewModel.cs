@@ -28,8 +28,8 @@ namespace ZalneNex.Shared.ViewModels
             
             Filter.Load(data);
 
-            // New items are added to the existing Videos, so a reload keeps the old entries as
-            // well.
+            // A reload replaces the entries, whose links may have expired.
+            Videos.Clear();
             foreach (var o in data)
             {
                 Videos.Add(new VideoSubViewModel(o));

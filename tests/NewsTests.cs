@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using Android;
+using Xunit;
+using ZalneNex.Droid.Source.UI.News;
+
+namespace ZalneNex.Tests
+{
+	public class NewsTests
+	{
+		[Fact]
+		public void TappingAFeedItemShowsItsDetailAndLowersTheUnreadCount()
+		{
+			TestApp.Start();
+			Assert.Contains("main_news: News (5)", TestApp.Screen());
+			Device.Tap("main_news");
+			Device.Tap("newsItem");
+			Assert.Contains("newsDetailTitle: Terminanfrage mit Anhängen", TestApp.Screen());
+			Device.Back();
+			Device.Back();
+			Assert.Contains("main_news: News (4)", TestApp.Screen());
+		}
+
+		[Fact]
+		public void AnOpenedPushNotificationForAKnownIdStartsNewsActivityShowingThatItem()
+		{
+			TestApp.Start();
+			Device.RaisePushOpened(new Dictionary<string, object> { ["type"] = "news", ["newsId"] = "403" });
+			Assert.IsType<NewsActivity>(Device.Top);
+			Assert.Contains("newsDetailTitle: Wärmepumpen-Schulung 2027", TestApp.Screen());
+		}
+	}
+}
