@@ -40,5 +40,82 @@ namespace ZalneNex.Tests
 			Assert.StartsWith(DateTime.Today.ToString("yyyy-MM-dd"), (string)request["preferredDate"]);
 			Assert.Equal("image/jpeg", (string)Assert.Single(request["attachments"].AsArray())["mime"]);
 		}
+
+		[Fact]
+		public void TheAttachmentLimitsTheBathCentreAndTheDayShapeTheRequest()
+		{
+			var dir = Directory.CreateTempSubdirectory("zalnenex").FullName;
+			string Sized(string name, int mb) { var path = Path.Combine(dir, name); using (var f = File.Create(path)) f.SetLength(mb << 20); return path; }
+			TestApp.Start();
+			Device.Tap("main_appointment");
+			Fill();
+			Device.Tap("locationContainer");
+			Device.Tap("title_view", 1);
+			Device.Tap("dateContainer");
+			Device.PickDate(2020, 3, 5);
+			Assert.Contains("dateText: " + DateTime.Today.ToString("dd.MM.yyyy"), TestApp.Screen());
+			Device.Tap("dateContainer");
+			Device.PickDate(DateTime.Today.Year + 1, 3, 5);
+			foreach (var (name, mb) in new[] { ("plan.pdf", 15), ("angebot.pdf", 6) })
+			{
+				Device.Tap("attachFileBtn");
+				Device.ChooserResult(Sized(name, mb));
+			}
+			Assert.Contains("[dialog] Fehler Die Größe der Anhänge darf 20 MB nicht überschreiten.", TestApp.Screen());
+			Device.PressDialogButton("positive");
+			var sent = TestApp.BackendOutput.Count;
+			Device.Tap("sendBtn");
+			Assert.Contains("[dialog] Die ausgewählten Anhänge sind über 10 MB groß", TestApp.Screen());
+			Device.PressDialogButton("Nein");
+			Device.Tap("attachmentLabel");
+			Device.Tap("attachFileBtn");
+			Device.ChooserResult(Path.Combine(dir, "angebot.pdf"));
+			Assert.Matches("header: TERMINANFRAGE DORTMUND\n(.*\n)*attachmentLabel: angebot.pdf\nattachmentSize: 6 MB\nattachFileBtn", TestApp.Screen());
+			Assert.Equal(sent, TestApp.BackendOutput.Count);
+			Device.Tap("sendBtn");
+
+			Assert.Contains("[dialog] Die Anfrage wurde erfolgreich gesendet", TestApp.Screen());
+			Assert.True(SpinWait.SpinUntil(() => TestApp.BackendOutput.Count > sent, 5000));
+			var request = JsonNode.Parse(TestApp.BackendOutput.Last())["request"];
+			Assert.Equal(1031, (int)request["locationType"]);
+			Assert.StartsWith((DateTime.Today.Year + 1) + "-03-05T00:00:00", (string)request["preferredDate"]);
+			Assert.Equal("<6291456 bytes base64>", (string)Assert.Single(request["attachments"].AsArray())["data"]);
+		}
+
+		[Fact]
+		public void ACopyNeedsTheSendersEmailAndAnOfflineOrFailedSendKeepsTheInput()
+		{
+			TestApp.Start(backend: false);
+			Device.Tap("main_appointment");
+			Fill();
+			Device.Tap("sendCopyCheckBox");
+			Device.Tap("sendBtn");
+			Assert.Contains("!Erforderliches Feld\n  emailText", TestApp.Screen());
+			Assert.Null(Device.Dialog);
+			Device.Type("emailText", "info@bad-gmbh.de");
+			Device.Connected = false;
+			Device.Tap("sendBtn");
+			Assert.Contains("[dialog] Keine Internetverbindung", TestApp.Screen());
+			Device.PressDialogButton("positive");
+			Device.Connected = true;
+			for (var i = 0; i < 2; i++)
+			{
+				Device.Tap("sendBtn");
+				var screen = TestApp.Screen();
+				Assert.Contains("[dialog] Fehler Beim senden der Anfrage ist ein Fehler aufgetreten", screen);
+				Assert.Contains("endCustomerFirstNameText: [Erika]", screen);
+				Assert.Contains("emailText: [info@bad-gmbh.de]", screen);
+				Assert.Contains("sendCopyCheckBox: [x]", screen);
+				Assert.DoesNotContain("Anfrage wird gesendet", screen);
+				Device.PressDialogButton("positive");
+			}
+		}
+
+		private static void Fill()
+		{
+			foreach (var (id, text) in new[] { ("endCustomerFirstNameText", "Erika"), ("endCustomerLastNameText", "Muster"), ("endCustomerPhoneText", "0221 123456"),
+				("endCustomerEmailText", "erika@example.de"), ("customerNumberText", "100234"), ("companyText", "Bad GmbH") })
+				Device.Type(id, text);
+		}
 	}
 }

@@ -1,7 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Threading.Tasks;
+using Android;
 using Xunit;
+using ZalneNex.Shared.Models;
 using ZalneNex.Shared.Services;
 
 namespace ZalneNex.Tests
@@ -53,6 +58,62 @@ namespace ZalneNex.Tests
 
 			Assert.NotEqual(before, after);
 			Assert.Equal(HttpStatusCode.OK, await api.HeadRequest(after));
+		}
+
+		[Fact]
+		public async Task AnExpiredAccessTokenIsRenewedARefusedRenewalLeavesTheBasketUnsignedAndSignOutClearsTheLogin()
+		{
+			TestApp.Services();
+			var auth = ServiceLocator.GetService<AuthService>();
+			var settings = ServiceLocator.GetService<SettingsService>();
+			var scan = ServiceLocator.GetService<ScanningService>();
+			var changes = new List<bool>();
+			auth.OnLoginStatusChanged += changes.Add;
+			await auth.Login("demo", "demo123");
+			void Expire(string refresh)
+			{
+				var t = settings.Tokens;
+				(t.AccessToken, t.AccessTokenValid, t.RefreshToken) = ("abgelaufen", DateTime.Now.AddMinutes(-1), refresh ?? t.RefreshToken);
+				settings.Tokens = t;
+			}
+			var used = settings.Tokens.RefreshToken;
+			Expire(null);
+			var list = scan.CreateNewList("Bad Müller");
+			foreach (var (id, amount) in new[] { ("402100224", 2), ("ABC-1", 1), ("415125300", 0) })
+				list.Articles.Add(new ScannedArticle { ID = id, Amount = amount });
+
+			Assert.Equal("https://shop.zalnenex.de/basket?device=smartphone&customer=100234&items=402100224:2", await scan.GetShopUrl(list.ID));
+			Assert.NotEqual(used, settings.Tokens.RefreshToken);
+			Expire(used);
+			Assert.Equal("false", await scan.GetShopUrl(list.ID));
+
+			auth.Logout();
+			Assert.Equal(new[] { true, false }, changes);
+			Assert.Null(settings.Tokens);
+			Assert.Null(await auth.GetCurrentUserInfo());
+		}
+
+		[Fact]
+		public void ABranchIsReachableOnlyIfTheArrivalFallsWithinTodaysOpeningTimes()
+		{
+			TestApp.Start();
+			Device.Tap("main_locations");
+			Device.GrantPermissions();
+			Device.SetPosition(50.94, 6.96);
+			var branch = new RFLocation { Latitude = 50.9689, Longitude = 6.8966 };
+			var now = (int)DateTime.Now.TimeOfDay.TotalSeconds;
+			int Reach(string day, int end) => Task.Run(() =>
+			{
+				CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+				var times = new Dictionary<string, OpeningTime> { [day] = new OpeningTime { Start = 0, End = end } };
+				return ServiceLocator.GetService<LocationService>().CanReachLocation(branch, new LocationType { OpeningTimes = times });
+			}).Result;
+			var today = DateTime.Now.DayOfWeek.ToString().ToLower();
+
+			Assert.Equal(395, Reach(today, now + 3600));
+			Assert.Equal(-1, Reach(today, now + 120));
+			Assert.Equal(-1, Reach(today, now - 60));
+			Assert.Equal(-1, Reach(DateTime.Now.AddDays(1).DayOfWeek.ToString().ToLower(), now + 3600));
 		}
 	}
 }

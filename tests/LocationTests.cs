@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Text.RegularExpressions;
 using Android;
 using Xunit;
 
@@ -24,6 +26,70 @@ namespace ZalneNex.Tests
 			Assert.Contains("titleView: Frankfurt am Main", screen);
 			Assert.DoesNotContain("titleView: Köln", screen);
 			Assert.DoesNotContain("ALLE STANDORTE", screen);
+		}
+
+		/// <summary>The section headers, towns and distances the list shows, in order.</summary>
+		private static string Rows() => string.Join(", ", Regex.Matches(TestApp.Screen(), "(?m)^(?:txtHeader|titleView|distanceView): (.*)").Select(m => m.Groups[1].Value));
+
+		[Fact]
+		public void TypingFiltersByTitleOrZipAndTheAddressSearchFindsNoneOrSeveralOrIsOffline()
+		{
+			TestApp.Start();
+			Device.Tap("main_locations");
+			Device.GrantPermissions(false);
+			Device.Type("txtSearch", "40");
+			Assert.Equal("ALLE STANDORTE, Düsseldorf", Rows());
+			Device.Type("txtSearch", "PORZ");
+			Assert.Equal("ALLE STANDORTE, Köln", Rows());
+
+			Device.Type("txtSearch", "xyzzy");
+			Device.Tap("empty_results_start_search");
+			Assert.Contains("[dialog] Fehler Keine Suchergebnisse gefunden!", TestApp.Screen());
+			Device.PressDialogButton("positive");
+			Device.Type("txtSearch", "00");
+			Device.Tap("empty_results_start_search");
+			Assert.Contains("addressText: Aachener Straße 1000, 50858 Köln\naddressText: Zeil 100, 60313 Frankfurt am Main\n", TestApp.Screen());
+			Device.Tap("addressText");
+			Assert.Equal("STANDORTE IN DER UMGEBUNG VON AACHENER STRAßE 1000, Köln, 5 km, Köln, 14 km, Bonn, 30 km, Düsseldorf, 32 km", Rows());
+
+			Device.Connected = false;
+			Device.Type("txtSearch", "Zeil");
+			Device.Tap("empty_results_start_search");
+			Assert.Contains("[dialog] Keine Internetverbindung", TestApp.Screen());
+		}
+
+		[Fact]
+		public void TheCategoryFilterNarrowsBothSectionsAndTheDetailRaisesItsActions()
+		{
+			TestApp.Start();
+			Device.Tap("main_locations");
+			Device.GrantPermissions();
+			Device.SetPosition(50.94, 6.96);
+			Device.Tap("filterbtn");
+			Device.Tap("title_view", 2);
+			Device.Back();
+			Assert.Contains("filterbtn\n  subtitleView: SE-Center\n", TestApp.Screen());
+			Assert.Equal("IN IHRER UMGEBUNG, Bonn, 26 km, Düsseldorf, 33 km, ALLE STANDORTE, Bonn, Düsseldorf, Essen, Hamburg", Rows());
+
+			Device.Tap("titleView", 4);
+			Assert.DoesNotContain("detailsAppointment", TestApp.Screen());
+			foreach (var action in new[] { "detailsPhone", "detailsMail", "detailsRoute" })
+				Device.Tap(action);
+			Assert.Equal(new[] { "DIAL tel:0201 83422-0", "CHOOSER INTENT=(SEND type=message/rfc822 EMAIL=essen@zalnenex.de) TITLE=Email senden...",
+				"VIEW geo:51.4851,7.0026?q=51.4851,7.0026(ZalneNex%20Essen-Altenessen)" }, Device.Intents.Select(i => i.ToString()));
+			Device.Back();
+
+			Device.Tap("filterbtn");
+			Device.Tap("title_view", 0);
+			Device.Back();
+			Assert.Contains("filterbtn\n  subtitleView: Alle Kategorien\n", TestApp.Screen());
+			Device.Tap("titleView", 5);
+			Assert.Contains("txtHeader: ZALNENEX DORTMUND", TestApp.Screen());
+			Assert.Contains("detailsAppointment", TestApp.Screen());
+			Device.Back();
+			Device.Tap("titleView", 12);
+			Device.Tap("detailsAppointment");
+			Assert.Contains("header: TERMINANFRAGE MÜNCHEN", TestApp.Screen());
 		}
 	}
 }

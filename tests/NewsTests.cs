@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Android;
 using Xunit;
+using ZalneNex.Droid.Source.UI.Main;
 using ZalneNex.Droid.Source.UI.News;
 
 namespace ZalneNex.Tests
@@ -27,6 +28,21 @@ namespace ZalneNex.Tests
 			Device.RaisePushOpened(new Dictionary<string, object> { ["type"] = "news", ["newsId"] = "403" });
 			Assert.IsType<NewsActivity>(Device.Top);
 			Assert.Contains("newsDetailTitle: Wärmepumpen-Schulung 2027", TestApp.Screen());
+		}
+
+		[Fact]
+		public void AnUnknownPushIdOpensNothingAndReadMarksOutliveARestart()
+		{
+			TestApp.Start();
+			Device.RaisePushOpened(new Dictionary<string, object> { ["type"] = "news", ["newsId"] = "999" });
+			Assert.IsType<MainActivity>(Device.Top);
+			Device.Tap("main_news");
+			Device.Tap("newsItem", 2);
+			Device.Back();
+			Device.Back();
+			Assert.Contains("main_news: News (4)", TestApp.Screen());
+			TestApp.Start(restart: true);
+			Assert.Contains("main_news: News (4)", TestApp.Screen());
 		}
 	}
 }

@@ -23,5 +23,38 @@ namespace ZalneNex.Tests
 			Assert.Contains("login_text: Jetzt abmelden", TestApp.Screen());
 			Assert.Equal("100234", ServiceLocator.GetService<SettingsService>().UserNumber);
 		}
+
+		[Fact]
+		public void ContactNeedsASignInThePushAndTrackingSwitchesActAndOfflineSignInIsRefused()
+		{
+			TestApp.Start();
+			Device.Tap("main_settings");
+			Device.Tap("contact");
+			Assert.Matches("contact: Ansprechpartner\n(.*\n)*\\[toast\\] Bitte melden Sie sich an, um diese Funktion nutzen zu können.", TestApp.Screen());
+			Device.Tap("push_switch");
+			Assert.DoesNotContain("news.droid", Device.PushTopics);
+			Device.Tap("push_switch");
+			Assert.Contains("news.droid", Device.PushTopics);
+
+			Device.Tap("login");
+			Assert.Contains("screenview EINSTELLUNGEN_ANMELDUNG", Device.AnalyticsHits);
+			Device.Back();
+			Device.Tap("privacy");
+			Device.Tap("trackingSwitch");
+			Device.Back();
+			var hits = Device.AnalyticsHits.Count;
+			Device.Tap("login");
+			Device.Type("username", "demo");
+			Device.Type("password", "demo123");
+			Device.Connected = false;
+			Device.Tap("login");
+			Assert.Contains("[dialog] Keine Internetverbindung", TestApp.Screen());
+			Assert.False(ServiceLocator.GetService<AuthService>().IsLoggedIn);
+			Device.PressDialogButton("positive");
+			Device.Connected = true;
+			Device.Tap("login");
+			Assert.Contains("login_text: Jetzt abmelden", TestApp.Screen());
+			Assert.Equal(hits, Device.AnalyticsHits.Count);
+		}
 	}
 }

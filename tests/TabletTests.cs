@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Android;
 using Xunit;
 
@@ -16,6 +17,32 @@ namespace ZalneNex.Tests
 			Assert.Contains("  selected_indicator\n  title_view: Keramo Bad\n", screen);
 			Assert.Contains("fragment_container_right\n  tv_title: Keramo Bad\n  row_1\n    tv_header: PRODUKTBERATUNG\n", screen);
 			Assert.DoesNotContain("tv_title: Aquatherm", screen);
+		}
+
+		[Fact]
+		public void OnATabletBackBringsThePreviousDetailsBackWithTheirHighlight()
+		{
+			TestApp.Start(tablet: true);
+			Device.Tap("main_locations");
+			Device.GrantPermissions(false);
+			Assert.Matches("divider\n  titleView: Bonn\n(.*\n)*container_right\n  txtHeader: ZALNENEX BONN-BEUEL\n", TestApp.Screen());
+			Device.Tap("titleView", 8);
+			Device.Tap("titleView", 3);
+			Device.Back();
+			var screen = TestApp.Screen();
+			Assert.Single(Regex.Matches(screen, "divider"));
+			Assert.Matches("divider\n  titleView: München\n  subtitleView: .*\ncontainer_right\n  txtHeader: ZALNENEX WOHN-CENTER MÜNCHEN\n", screen);
+			Device.Back();
+			Device.Back();
+
+			Device.Tap("main_suppliers");
+			Device.Tap("title_view", 4);
+			Device.Tap("title_view", 6);
+			Device.Back();
+			screen = TestApp.Screen();
+			Assert.Contains("  selected_indicator\n  title_view: Keramo Bad\n", screen);
+			Assert.Contains("tv_title: Keramo Bad\n", screen);
+			Assert.Single(Regex.Matches(screen, "selected_indicator"));
 		}
 	}
 }

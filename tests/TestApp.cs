@@ -29,9 +29,10 @@ namespace ZalneNex.Tests
 		/// <summary>What the backend stand-in printed (each appointment request as a JSON line).</summary>
 		public static System.Collections.Concurrent.ConcurrentQueue<string> BackendOutput { get; } = new();
 
-		public static void Start(bool backend = true, bool tablet = false)
+		/// <summary>Starts the app; restart: as a new process on the personal folder of the last start.</summary>
+		public static void Start(bool backend = true, bool tablet = false, bool restart = false)
 		{
-			UseBackend(backend);
+			UseBackend(backend, restart);
 			Device.Start(new App(IntPtr.Zero, JniHandleOwnership.DoNotTransfer), tablet);
 		}
 
@@ -50,9 +51,9 @@ namespace ZalneNex.Tests
 			_backend = new BackendStandIn(BackendOutput.Enqueue, port);
 		}
 
-		private static void UseBackend(bool backend)
+		private static void UseBackend(bool backend, bool restart = false)
 		{
-			var home = Directory.CreateTempSubdirectory("zalnenex").FullName;
+			var home = restart ? Environment.GetEnvironmentVariable("HOME") : Directory.CreateTempSubdirectory("zalnenex").FullName;
 			Environment.SetEnvironmentVariable("HOME", home);
 			Home = Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify)).FullName;
 			if (backend)

@@ -115,5 +115,43 @@ namespace ZalneNex.Tests
 			Device.RaisePushReceived(new Dictionary<string, object> { ["type"] = "news", ["newsId"] = "402" });
 			Assert.Equal(402, Assert.IsType<NewsNotification>(Assert.Single(received)).NewsID);
 		}
+
+		[Fact]
+		public void APushOfAnUnknownTypeOrWithAnUnreadableFieldStillReachesTheListenerOfItsType()
+		{
+			TestApp.Start();
+			var notifications = ServiceLocator.GetService<NotificationService>();
+			var news = new List<Notification>();
+			var plain = new List<Notification>();
+			notifications.RegisterNotificationReceivedListener<NewsNotification>(news.Add);
+			notifications.RegisterNotificationReceivedListener<Notification>(plain.Add);
+			Device.RaisePushReceived(new Dictionary<string, object> { ["type"] = "aktion", ["newsId"] = "402" });
+			Device.RaisePushReceived(new Dictionary<string, object> { ["type"] = "news", ["newsId"] = "neu" });
+			Assert.IsNotType<NewsNotification>(Assert.Single(plain));
+			Assert.Equal(0, Assert.IsType<NewsNotification>(Assert.Single(news)).NewsID);
+		}
+
+		[Fact]
+		public void AnArticleAmountStaysWithin1And99999AndDiscardingRestoresTheCommission()
+		{
+			TestApp.Services(backend: false);
+			var list = ServiceLocator.GetService<ScanningService>().CreateNewList("Keller");
+			list.Articles.Add(new ScannedArticle { ID = "402100224", Title = "Thermostat-Brausebatterie DN 15, chrom", Amount = 1 });
+			list.Articles.Add(new ScannedArticle { ID = "415125300", Title = "Vorwandelement WC, Bauhöhe 112 cm", Amount = 99998 });
+			var detail = new CommissionDetailViewModel();
+			detail.Load(list.ID);
+			var (low, high) = (detail.Articles[0], detail.Articles[1]);
+			low.DecreaseAmount();
+			high.IncreaseAmount();
+			high.IncreaseAmount();
+			Assert.Equal((1, 99999), (low.Amount, high.Amount));
+
+			detail.CurrentCommissionTitle = "Garage";
+			detail.FlagRemoveArticle(low.Article);
+			detail.RollbackChanges();
+			Assert.Equal("Keller", detail.CurrentCommissionTitle);
+			Assert.Equal(new[] { 1, 99998 }, detail.Articles.Select(a => a.Amount));
+			Assert.Equal(new[] { 1, 99998 }, list.Articles.Select(a => a.Amount));
+		}
 	}
 }
