@@ -29,6 +29,7 @@ namespace ZalneNex.Tests
 			Assert.Contains("attachmentLabel: bad.jpg", TestApp.Screen());
 			var sent = TestApp.BackendOutput.Count;
 			Device.Tap("sendBtn");
+			Device.WaitFor(() => Device.Dialog != null, 20000);
 
 			Assert.Contains("[dialog] Die Anfrage wurde erfolgreich gesendet", TestApp.Screen());
 			Assert.True(SpinWait.SpinUntil(() => TestApp.BackendOutput.Count > sent, 5000));
@@ -73,6 +74,7 @@ namespace ZalneNex.Tests
 			Assert.Matches("header: TERMINANFRAGE DORTMUND\n(.*\n)*attachmentLabel: angebot.pdf\nattachmentSize: 6 MB\nattachFileBtn", TestApp.Screen());
 			Assert.Equal(sent, TestApp.BackendOutput.Count);
 			Device.Tap("sendBtn");
+			Device.WaitFor(() => Device.Dialog != null, 20000);
 
 			Assert.Contains("[dialog] Die Anfrage wurde erfolgreich gesendet", TestApp.Screen());
 			Assert.True(SpinWait.SpinUntil(() => TestApp.BackendOutput.Count > sent, 5000));
