@@ -306,9 +306,8 @@ namespace Android.Views
 	/// <summary>A touch at a point of the view.</summary>
 	public sealed class MotionEvent : Java.Lang.Object
 	{
-		readonly float _x, _y;
-		public MotionEvent(float x, float y) { _x = x; _y = y; }
-		public float GetX() => _x;
+		readonly float _y;
+		public MotionEvent(float y) { _y = y; }
 		public float GetY() => _y;
 	}
 }

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Text;
 using System.Threading;
@@ -188,8 +187,7 @@ namespace Android
 				AppRes.Reset();
 				ResetPlugins();
 				app.OnCreate();
-				var launcher = app.GetType().Assembly.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
-				var intent = new Intent(app, launcher);
+				var intent = new Intent(app, LauncherActivity());
 				intent.SetAction(Intent.ActionMain);
 				Activity.Launch(intent, -1, null);
 			});
@@ -259,7 +257,7 @@ namespace Android
 		{
 			var v = Find(idName, index);
 			v.Measure(View.MeasureSpec.MakeMeasureSpec(Tablet ? 2560 : 1080, MeasureSpecMode.AtMost), View.MeasureSpec.MakeMeasureSpec(Tablet ? 1600 : 1920, MeasureSpecMode.Exactly));
-			v.OnTouchEvent(new MotionEvent(0, y * v.MeasuredHeight));
+			v.OnTouchEvent(new MotionEvent(y * v.MeasuredHeight));
 		});
 
 		/// <summary>Replaces the text of the index-th visible view with that id name, as typing does.</summary>

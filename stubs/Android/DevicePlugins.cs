@@ -1,5 +1,5 @@
-// Stand-in for the device's side of the plugins (no Mono.Android counterpart): push topics, analytics hits and
-// image loads the app made, and the host raising push messages as Firebase would deliver them.
+// Stand-in for the device's side of the plugins (no Mono.Android counterpart): push topics and analytics hits
+// the app made, and the host raising push messages as Firebase would deliver them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,10 +16,6 @@ namespace Android
 		public static HashSet<string> PushTopics { get; } = new HashSet<string>();
 		/// <summary>Analytics hits and events, e.g. "screenview NEWS".</summary>
 		public static List<string> AnalyticsHits { get; } = new List<string>();
-		/// <summary>Image loads, "url -> view id name".</summary>
-		public static List<string> ImageLoads { get; } = new List<string>();
-
-		// h1b needs: Device.Start to use LauncherActivity() too, instead of its own lookup of the MainLauncher activity.
 		/// <summary>The app's activity marked MainLauncher.</summary>
 		internal static Type LauncherActivity() => AppRes.Assembly.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
 
@@ -31,10 +27,10 @@ namespace Android
 			lock (AnalyticsHits) AnalyticsHits.Add(hit);
 		}
 
-		/// <summary>A fresh device: no topics, hits or loads; the plugins' state is new (settings re-read from their file).</summary>
+		/// <summary>A fresh device: no topics or hits; the plugins' state is new (settings re-read from their file).</summary>
 		internal static void ResetPlugins()
 		{
-			PushTopics.Clear(); AnalyticsHits.Clear(); ImageLoads.Clear();
+			PushTopics.Clear(); AnalyticsHits.Clear();
 			FirebasePushNotificationManager.Instance = new FirebasePushNotificationManager();
 			Plugin.Settings.CrossSettings.Reset();
 		}

@@ -1,6 +1,4 @@
-// Stand-in for the Square.Picasso binding: an image load is recorded on the device (Device.ImageLoads,
-// "url -> view id name") and the target ImageView shows the url, instead of the image being downloaded.
-using Android;
+// Stand-in for the Square.Picasso binding: the target ImageView shows the url, instead of the image being downloaded.
 using Android.Content;
 using Android.Widget;
 
@@ -25,8 +23,6 @@ namespace Square.Picasso
 		public void Into(ImageView target)
 		{
 			target.Image = _path;
-			if (_path == null) return;
-			lock (Device.ImageLoads) Device.ImageLoads.Add(_path + " -> " + (AppRes.Name(target.Id) ?? "?"));
 		}
 	}
 }

@@ -13,11 +13,6 @@ namespace ZalneNex.Shared.Models
         RFHome = 10,
     }
 
-    public enum LocationTypeEnum
-    {
-        Bad = 2,
-    }
-
     public class TimeDistanceData
     {
         /// <summary>

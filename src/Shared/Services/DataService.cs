@@ -300,7 +300,7 @@ namespace ZalneNex.Shared.Services
         }
 
         /// <summary>
-        /// Collects locations with at least one type of LocationTypeEnum.Bad; break stops a
+        /// Collects locations with at least one type of LocationTypes.BadCenter; break stops a
         /// location from being added twice.
         /// </summary>
         public async Task<List<RFLocation>> GetBathCenterLocations() {
@@ -308,7 +308,7 @@ namespace ZalneNex.Shared.Services
             List<RFLocation> baths = new List<RFLocation>();
             for (int i = 0; i < locations.Count; i++) {
                 foreach (LocationType t in locations[i].Types) {
-                    if (t.Type == (int)LocationTypeEnum.Bad) {
+                    if (t.Type == (int)LocationTypes.BadCenter) {
                         baths.Add(locations[i]);
                         break;
                     }
