@@ -26,7 +26,7 @@ namespace ZalneNex.Tests
 			TestApp.Start(backend: false);
 			Device.Tap("main_suppliers");
 			Device.Type("searchText", "xyz");
-			Assert.Matches("filterTextView: Alle Kategorien\nhead: Sie haben den gewünschten Lieferanten-Kontakt nicht gefunden[^\n]*\n$", TestApp.Screen());
+			Assert.Matches("filterTextView: Alle Kategorien\nhead: Sie haben den gewünschten Lieferanten-Kontakt nicht gefunden[^\n]*\n(\\[push\\] news.droid\n)?$", TestApp.Screen());
 			Device.Type("searchText", "");
 			Device.Tap("relativeFilterButtonLayout");
 			Device.Tap("title_view", 2);

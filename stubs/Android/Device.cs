@@ -43,7 +43,8 @@ namespace Android
 		static Exception _crash;
 		static TaskWatch _taskWatch;
 		static bool _connected = true;
-		static int _shownIntents, _shownToasts;
+		static int _shownIntents, _shownToasts, _shownHits;
+		static string _shownTopics;
 		static (int code, Action<int, Result, Intent> deliver)? _pendingChooser;
 		internal static readonly List<BroadcastReceiver> Receivers = new List<BroadcastReceiver>();
 		internal static readonly HashSet<string> Granted = new HashSet<string>();
@@ -182,7 +183,7 @@ namespace Android
 			Run(() =>
 			{
 				Activities.Clear(); Intents.Clear(); Toasts.Clear(); PermissionRequests.Clear(); Receivers.Clear(); Granted.Clear(); Android.Locations.LocationManager.Listeners.Clear();
-				Dialogs.Clear(); _pendingChooser = null; _shownIntents = _shownToasts = 0; _connected = true; Position = null;
+				Dialogs.Clear(); _pendingChooser = null; _shownIntents = _shownToasts = _shownHits = 0; _shownTopics = null; _connected = true; Position = null;
 				Tablet = tablet;
 				AppRes.Reset();
 				ResetPlugins();
@@ -335,7 +336,7 @@ namespace Android
 			return g is FrameLayout ? children.Where(c => !(c is ViewGroup cg) || Shown(cg).Any()).TakeLast(1) : children;
 		}
 
-		/// <summary>A short text print of the screen: title, visible views, dialog, new toasts and intents.</summary>
+		/// <summary>A short text print of the screen: title, visible views, dialog, new toasts, intents and analytics hits, changed push topics.</summary>
 		public static string Render() => Run(() =>
 		{
 			var sb = new StringBuilder();
@@ -351,6 +352,15 @@ namespace Android
 			foreach (var t in Toasts.Skip(_shownToasts)) sb.AppendLine("[toast] " + t);
 			foreach (var i in Intents.Skip(_shownIntents)) sb.AppendLine("[intent] " + i);
 			foreach (var p in PermissionRequests) sb.AppendLine("[permission] " + p);
+			lock (AnalyticsHits)
+			{
+				foreach (var h in AnalyticsHits.Skip(_shownHits)) sb.AppendLine("[hit] " + h);
+				_shownHits = AnalyticsHits.Count;
+			}
+			string topics;
+			lock (PushTopics) topics = PushTopics.Count == 0 ? "(none)" : string.Join(", ", PushTopics.OrderBy(t => t));
+			if (topics != _shownTopics) sb.AppendLine("[push] " + topics);
+			_shownTopics = topics;
 			_shownToasts = Toasts.Count;
 			_shownIntents = Intents.Count;
 			return sb.ToString();
