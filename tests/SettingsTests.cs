@@ -56,5 +56,22 @@ namespace ZalneNex.Tests
 			Assert.Contains("login_text: Jetzt abmelden", TestApp.Screen());
 			Assert.Equal(hits, Device.AnalyticsHits.Count);
 		}
+
+		[Fact]
+		public void ASignInOutlivesARestartOfTheAppAndTheBackend()
+		{
+			TestApp.Start();
+			Device.Tap("main_settings");
+			Device.Tap("login");
+			Device.Type("username", "demo");
+			Device.Type("password", "demo123");
+			Device.Tap("login");
+
+			TestApp.RestartBackend();
+			TestApp.Start(restart: true);
+			Device.Tap("main_settings");
+			Device.Tap("contact");
+			Assert.Contains("clerk_name: Jana Krüger", TestApp.Screen());
+		}
 	}
 }

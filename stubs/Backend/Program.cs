@@ -1,5 +1,6 @@
 // Stand-in for the app's backend API: a small HTTP server on 127.0.0.1 that answers the app's POST /rpc calls
 // ({"method","params"} -> {"result"} or {"result":null,"error"}) from the tables in data/, and the video links under /media/.
+// The sessions it issues are kept in a file in the temp folder, so a sign-in outlives a restart of the stand-in.
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.Net;
@@ -21,13 +22,16 @@ static class Program
 	static readonly double[] Speeds = { 50, 5, 15, 30 };
 	static readonly JsonSerializerOptions Json = new() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 	static readonly string DataDir = Path.Combine(AppContext.BaseDirectory, "data");
-	static readonly ConcurrentDictionary<string, Session> AccessTokens = new(), RefreshTokens = new();
+	static readonly string SessionFile = Path.Combine(Path.GetTempPath(), "zalnenex-backend-sessions.json");
 	/// <summary>Video uid -> link token; made anew at each start, so links of an earlier run are refused.</summary>
 	static readonly ConcurrentDictionary<string, string> MediaTokens = new();
 	static readonly List<JsonNode> Appointments = new();
 	static string _base;
 
 	record Session(string User, DateTimeOffset Until);
+
+	/// <summary>Access token -> session, refresh token -> session.</summary>
+	record Sessions(Dictionary<string, Session> Access, Dictionary<string, Session> Refresh);
 
 	class Refused(string message) : Exception(message);
 
@@ -270,7 +274,8 @@ static class Program
 	static JsonNode Refresh(JsonNode p)
 	{
 		CheckApp(p);
-		if (!RefreshTokens.TryRemove((string)p["refreshToken"] ?? "", out var session) || session.Until <= DateTimeOffset.Now)
+		var session = WithSessions(k => k.Refresh.Remove((string)p["refreshToken"] ?? "", out var found) ? found : null, write: true);
+		if (session == null || session.Until <= DateTimeOffset.Now)
 		{
 			throw new Refused("Refresh-Token ungültig oder abgelaufen");
 		}
@@ -292,8 +297,12 @@ static class Program
 		var refresh = new Session(user, now + RefreshLifetime);
 		var accessToken = NewToken();
 		var refreshToken = NewToken();
-		AccessTokens[accessToken] = access;
-		RefreshTokens[refreshToken] = refresh;
+		WithSessions(k =>
+		{
+			k.Access[accessToken] = access;
+			k.Refresh[refreshToken] = refresh;
+			return true;
+		}, write: true);
 		return new JsonObject
 		{
 			["access_token"] = accessToken,
@@ -303,9 +312,41 @@ static class Program
 		};
 	}
 
+	/// <summary>Runs work on the kept sessions while it holds the file alone (other stand-ins wait for it); with write,
+	/// stores them again without the expired ones.</summary>
+	static T WithSessions<T>(Func<Sessions, T> work, bool write = false)
+	{
+		for (var tries = 0; ; tries++)
+		{
+			try
+			{
+				using var file = new FileStream(SessionFile, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
+				var sessions = file.Length > 0 ? JsonSerializer.Deserialize<Sessions>(file) : new Sessions(new(), new());
+				var result = work(sessions);
+				if (write)
+				{
+					foreach (var kept in new[] { sessions.Access, sessions.Refresh })
+					{
+						foreach (var old in kept.Where(s => s.Value.Until <= DateTimeOffset.Now).ToList())
+						{
+							kept.Remove(old.Key);
+						}
+					}
+					file.SetLength(0);
+					JsonSerializer.Serialize(file, sessions);
+				}
+				return result;
+			}
+			catch (IOException) when (tries < 500)
+			{
+				Thread.Sleep(10);
+			}
+		}
+	}
+
 	/// <summary>The user row of a known, unexpired access token, or null.</summary>
 	static JsonNode User(string bearer) =>
-		bearer != null && AccessTokens.TryGetValue(bearer, out var s) && s.Until > DateTimeOffset.Now
+		bearer != null && WithSessions(k => k.Access.GetValueOrDefault(bearer)) is Session s && s.Until > DateTimeOffset.Now
 			? Table("users").FirstOrDefault(u => (string)u["username"] == s.User) : null;
 
 	static JsonNode UserInfo(JsonNode user) => new JsonObject
