@@ -82,7 +82,8 @@ namespace ZalneNex.Tests
 			foreach (var (id, amount) in new[] { ("402100224", 2), ("ABC-1", 1), ("415125300", 0) })
 				list.Articles.Add(new ScannedArticle { ID = id, Amount = amount });
 
-			Assert.Equal("https://shop.zalnenex.de/basket?device=smartphone&customer=100234&items=402100224:2", await scan.GetShopUrl(list.ID));
+			var signed = "https://shop.zalnenex.de/basket?device=smartphone&customer=100234&items=402100224:2";
+			Assert.Equal(new[] { signed, signed }, await Task.WhenAll(scan.GetShopUrl(list.ID), scan.GetShopUrl(list.ID)));
 			Assert.NotEqual(used, settings.Tokens.RefreshToken);
 			Expire(used);
 			Assert.Equal("false", await scan.GetShopUrl(list.ID));

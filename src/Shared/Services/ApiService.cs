@@ -3,6 +3,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using ZalneNex.Shared.Common;
@@ -17,6 +18,7 @@ namespace ZalneNex.Shared.Services
     public class ApiService : IServiceBase
     {
         static readonly HttpClient client = new HttpClient();
+        static Task<AccessTokenRespone> renewal;
 
         string url;
         SettingsService settings;
@@ -97,7 +99,8 @@ namespace ZalneNex.Shared.Services
 
         /// <summary>
         /// Null when signed out; an expired access token is first renewed with the refresh token,
-        /// and null is returned when that fails.
+        /// and null is returned when that fails. Calls that find it expired while a renewal is
+        /// under way wait for that renewal instead of sending the refresh token again.
         /// </summary>
         async Task<string> GetAccessToken()
         {
@@ -108,13 +111,28 @@ namespace ZalneNex.Shared.Services
             }
             if (!tokens.IsAccessTokenValid())
             {
-                var req = new Request<AccessTokenRefreshRequest>(Constants.METHOD_REFRESH_TOKEN, new AccessTokenRefreshRequest(Constants.AppToken, tokens.RefreshToken));
-                tokens = await Load<AccessTokenRespone>(req.ToJson(), false);
+                var mine = new TaskCompletionSource<AccessTokenRespone>();
+                var running = Interlocked.CompareExchange(ref renewal, mine.Task, null);
+                if (running == null)
+                {
+                    tokens = settings.Tokens;
+                    if (tokens != null && !tokens.IsAccessTokenValid())
+                    {
+                        var req = new Request<AccessTokenRefreshRequest>(Constants.METHOD_REFRESH_TOKEN, new AccessTokenRefreshRequest(Constants.AppToken, tokens.RefreshToken));
+                        tokens = await Load<AccessTokenRespone>(req.ToJson(), false);
+                        if (tokens != null && !string.IsNullOrEmpty(tokens.AccessToken))
+                        {
+                            settings.Tokens = tokens;
+                        }
+                    }
+                    renewal = null;
+                    mine.SetResult(tokens);
+                }
+                tokens = await (running ?? mine.Task);
                 if (tokens == null || string.IsNullOrEmpty(tokens.AccessToken))
                 {
                     return null;
                 }
-                settings.Tokens = tokens;
             }
             return tokens.AccessToken;
         }
