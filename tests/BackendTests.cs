@@ -24,6 +24,11 @@ namespace ZalneNex.Tests
 			foreach (var file in new[] { "locations.json", "suppliers.json", "promo.json", "news.json", "Imprint" })
 				Assert.True(File.Exists(Path.Combine(TestApp.Home, file)), file);
 			Assert.Equal(9, (await ServiceLocator.GetService<DataService>().GetLocations()).Count);
+
+			// A branch changed since the cache's date replaces its cached version.
+			File.WriteAllText(Path.Combine(TestApp.Home, "locations.json"), "{\"result\":{\"Date\":\"2026-12-01T00:00:00\",\"data\":[{\"uid\":109,\"title\":\"Alt\"}]}}");
+			var updated = await ServiceLocator.GetService<LocationService>().LoadOrUpdateLocations();
+			Assert.Equal("ZalneNex Köln-Porz", Assert.Single(updated).Title);
 		}
 
 		[Fact]

@@ -1,3 +1,4 @@
+using System.IO;
 using Android;
 using Xunit;
 using ZalneNex.Shared.Services;
@@ -22,6 +23,7 @@ namespace ZalneNex.Tests
 			Device.Tap("login");
 			Assert.Contains("login_text: Jetzt abmelden", TestApp.Screen());
 			Assert.Equal("100234", ServiceLocator.GetService<SettingsService>().UserNumber);
+			Assert.DoesNotContain("demo123", File.ReadAllText(Path.Combine(TestApp.Home, ".zalnenex-settings.json")));
 		}
 
 		[Fact]

@@ -37,6 +37,12 @@ namespace ZalneNex.Tests
 			Assert.Equal("Artikelnummer;Bezeichnung;Menge\r\n402100224;Thermostat-Brausebatterie DN 15, chrom;2\r\n", Read("Bad Meier.csv"));
 			Assert.Equal("402100224;2\r\n", Read("Bad Meier.ugs"));
 			Assert.Contains("\"Title\":\"Bad Meier\"", Read("lists"));
+			Assert.False(new CommissionDetailViewModel().Load("unbekannt"));
+
+			// A lists file cut off in the middle leaves no commissions instead of stopping the start.
+			File.WriteAllText(Path.Combine(TestApp.Home, "lists"), Read("lists")[..20]);
+			TestApp.Start(restart: true);
+			Assert.Empty(ServiceLocator.GetService<ScanningService>().ScannedLists);
 		}
 
 		[Fact]
@@ -47,6 +53,9 @@ namespace ZalneNex.Tests
 			Device.Run(page.Load);
 			Assert.True(Device.WaitFor(() => page.DetailVM.Supplier != null));
 			Assert.Equal("Aquatherm", page.DetailVM.Supplier.Title);
+			Assert.Equal("Ersatzteile", page.DetailVM.SparePartAcquisitionHotline.Title);
+			Assert.Null(page.DetailVM.EmergencyServiceHotline);
+			ServiceLocator.GetService<SupplierService>().Load().Wait();
 			Assert.Equal("A B C D K S V", string.Join(" ", page.OverviewVM.Suppliers.Select(g => g.Key)));
 
 			var filter = page.OverviewVM.Filter;
@@ -75,6 +84,11 @@ namespace ZalneNex.Tests
 			Assert.True(page.DetailViewModel.IsAppointmentRequestPossible);
 			page.SelectedLocation = new LocationSubViewModel { Location = page.LocationViewModel.FilteredLocations.ElementAt(2) };
 			Assert.False(page.DetailViewModel.IsAppointmentRequestPossible);
+
+			filter.ToggleSelection(filter.Filters.First(f => f.Id == 2));
+			filter.AcceptSelection();
+			var technik = new LocationSubViewModel { Location = new RFLocation { Types = new List<LocationType> { new LocationType { Type = 4 } } } };
+			Assert.Empty(filter.FilterSearchResults(new[] { technik }));
 		}
 
 		[Fact]
@@ -92,11 +106,24 @@ namespace ZalneNex.Tests
 
 			Assert.Equal("Keramo", videos.Filter.FilterLabel);
 			Assert.Equal(new[] { 306, 304, 301 }, videos.FilteredVideos.Select(v => v.Video.UID));
+
+			videos.Filter.ToggleSelection(videos.Filter.Suppliers.First(s => s.Name != "Keramo"));
+			videos.Filter.AbortSelection();
+			Assert.Equal(new[] { "Keramo" }, videos.Filter.Suppliers.Where(s => s.IsSelected).Select(s => s.Name));
+			Device.Run(videos.Load);
+			Assert.True(Device.WaitFor(() => !videos.IsLoading));
+			Assert.Equal(6, videos.Videos.Count);
 		}
 
 		[Fact]
 		public async Task TheSlugPageComesFromTheCacheWithoutABackend()
 		{
+			TestApp.Services();
+			var data = ServiceLocator.GetService<DataService>();
+			var fetched = await data.GetSlugPage(Slug.Privacy, true);
+			Assert.StartsWith("<h2>Datenschutz", fetched.Content);
+			Assert.Equal(fetched.Content, (await data.GetSlugPage(Slug.Privacy)).Content);
+
 			TestApp.Services(backend: false);
 			File.WriteAllText(Path.Combine(TestApp.Home, "Imprint"), "{\"slug\":\"imprint\",\"title\":\"Impressum\",\"content\":\"<p>Aus dem Cache</p>\"}");
 			var slug = new SlugViewModel();

@@ -82,7 +82,7 @@ namespace ZalneNex.Shared.Services
         /// </summary>
         private string ReadEmbeddedFile(string fileName)
         {
-            Stream stream = currentAssembly.GetManifestResourceStream(resourcePrefix + fileName);
+            using Stream stream = currentAssembly.GetManifestResourceStream(resourcePrefix + fileName);
             if (stream != null)
             {
                 return new StreamReader(stream).ReadToEnd();

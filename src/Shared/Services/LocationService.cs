@@ -40,11 +40,10 @@ namespace ZalneNex.Shared.Services
 		/// <param name="callback"></param>
 		public void LoadOrUpdateLocations(Action<List<RFLocation>> callback)
 		{
-			// The callback runs on a continuation thread; if the task faulted, reading Result
-			// throws there instead of calling back.
+			// The callback runs on a continuation thread; if the task faulted, it gets null.
 			LoadOrUpdateLocations().ContinueWith(t =>
 			{
-				callback(t.Result);
+				callback(t.IsFaulted ? null : t.Result);
 			});
 		}
 
@@ -74,12 +73,16 @@ namespace ZalneNex.Shared.Services
 				{
 					for (var i = 0; i < update.Locations.Count; i++)
 					{
-						// Merging goes by UID and only adds unknown entries; a location already
-						// cached keeps its cached fields even if the update carries changed ones.
+						// Merging goes by UID: unknown entries are added, a location already cached
+						// is replaced by its updated version.
 						var loc = response.Locations.Where(x => x.UID == update.Locations[i].UID).FirstOrDefault();
 						if (loc == null)
 						{
 							response.Locations.Add(update.Locations[i]);
+						}
+						else
+						{
+							response.Locations[response.Locations.IndexOf(loc)] = update.Locations[i];
 						}
 					}
 					response.Date = DateTime.Now;

@@ -33,8 +33,9 @@ namespace ZalneNex.Shared.Services
 			if (file.FileExists("readNews"))
 			{
 				var content = await file.ReadFile("readNews");
-				// Replaces the default list; a file containing "null" would leave readList null.
-				readList = JsonConvert.DeserializeObject<List<int>>(content);
+				// Joins the saved ids with the marks made while the file was read; a file
+				// containing "null" throws here.
+				readList = JsonConvert.DeserializeObject<List<int>>(content).Union(readList).ToList();
 			}
 
 			var news = await ServiceLocator.GetService<DataService>().GetNews(false);
@@ -49,9 +50,11 @@ namespace ZalneNex.Shared.Services
 
 		public void MarkAsRead(NewsObject obj)
 		{
-			// Duplicates are not filtered, so ReadCount can exceed the number of distinct articles
-			// read. Changes only persist after Save.
-			readList.Add(obj.UID);
+			// Each article is counted once in ReadCount. Changes only persist after Save.
+			if (!readList.Contains(obj.UID))
+			{
+				readList.Add(obj.UID);
+			}
 		}
 
 		public async Task Save()

@@ -61,7 +61,7 @@ namespace ZalneNex.Shared.Services
 				if (!string.IsNullOrEmpty(content))
 				{
 					// A corrupt products file is ignored and the empty dictionary is kept; the
-					// lists file is not guarded this way.
+					// lists file is guarded the same way.
 					try
 					{
 						knownProducts = JsonConvert.DeserializeObject<Dictionary<string, string>>(content);
@@ -78,7 +78,14 @@ namespace ZalneNex.Shared.Services
 				var content = await file.ReadFile("lists");
 				if (!string.IsNullOrEmpty(content))
 				{
-					ScannedLists = JsonConvert.DeserializeObject<List<ScannedList>>(content);
+					try
+					{
+						ScannedLists = JsonConvert.DeserializeObject<List<ScannedList>>(content);
+					}
+					catch (Exception)
+					{
+
+					}
 				}
 			}
 

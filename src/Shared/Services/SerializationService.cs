@@ -32,8 +32,8 @@ namespace ZalneNex.Shared.Services
 		{
 			var container = JsonConvert.DeserializeObject<SerializationContainer>(s);
 			// Type.GetType returns null for an unresolvable name, and the data is then read
-			// without a target type.
-			Type t = Type.GetType(container.TypeName);
+			// without a target type; a null TypeName (a serialized null) is read the same way.
+			Type t = container.TypeName == null ? null : Type.GetType(container.TypeName);
 			return JsonConvert.DeserializeObject(container.Data, t);
 		}
 

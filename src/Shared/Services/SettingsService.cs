@@ -30,6 +30,8 @@ namespace ZalneNex.Shared.Services
             // siblings are used.
             this.appSettings = CrossSettings.Current;
             this.authsvc = ServiceLocator.GetService<AuthService>();
+            // A password saved in plain text by an earlier version is removed from the store.
+            this.appSettings.AddOrUpdateValue<string>("pwd", null);
         }
 
         #endregion
@@ -122,11 +124,11 @@ namespace ZalneNex.Shared.Services
             set => this.appSettings.AddOrUpdateValue("uname", value);
         }
 
-        public string Password
-        {
-            get => this.appSettings.GetValueOrDefault("pwd", string.Empty);
-            set => this.appSettings.AddOrUpdateValue("pwd", value);
-        }
+        /// <summary>
+        /// Held for this run only and never written to the settings store; the saved tokens keep
+        /// the user signed in.
+        /// </summary>
+        public string Password { get; set; } = string.Empty;
 
         #endregion
 

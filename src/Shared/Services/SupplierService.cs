@@ -31,12 +31,12 @@ namespace ZalneNex.Shared.Services
             {
                 string data = await this.file.ReadFile(cacheFile);
                 // The cached response is replaced by the API result below; when the API returns
-                // null, response is null too and suppliers keeps its previous list.
+                // null, the cached response is kept.
                 this.response = JsonConvert.DeserializeObject<Response<SupplierResponse>>(data)?.Result;
             }
 
             var req = new Request<SupplierRequest>(Constants.METHOD_FIND_SUPPLIERS, new SupplierRequest());
-            response = await this.api.Load<SupplierResponse>(req.ToJson(), true);
+            response = await this.api.Load<SupplierResponse>(req.ToJson(), true) ?? response;
 
             if (response != null)
             {

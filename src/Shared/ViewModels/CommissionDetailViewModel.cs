@@ -25,8 +25,8 @@ namespace ZalneNex.Shared.ViewModels
         private bool mailComposingBusy;
 
         /// <summary>
-        /// Returns false when no list has this id. IsLoaded is set true even then, and
-        /// GetCurrentArticlesAsViewModels reads Commission.Articles without a null check.
+        /// Returns false when no list has this id. IsLoaded is set true even then, and the
+        /// articles are left empty.
         /// </summary>
         public bool Load(string commissionId) {
             this.comissionId = commissionId;
@@ -77,13 +77,13 @@ namespace ZalneNex.Shared.ViewModels
         }
 
         /// <summary>
-        /// Wraps each article with false as the second argument. Commission must not be null here.
+        /// Wraps each article with false as the second argument; a null Commission gives none.
         /// </summary>
         private List<ScannedArticleViewModel> GetCurrentArticlesAsViewModels()
         {
             List<ScannedArticleViewModel> tmp = new List<ScannedArticleViewModel>();
 
-            foreach(ScannedArticle sa in Commission.Articles)
+            foreach(ScannedArticle sa in Commission?.Articles ?? new List<ScannedArticle>())
             {
                 tmp.Add(new ScannedArticleViewModel(sa, false));
             }
@@ -157,7 +157,8 @@ namespace ZalneNex.Shared.ViewModels
 
         /// <summary>
         /// Guard against a second tap while files are still being written. Any export error is
-        /// swallowed, and the busy flag is cleared and the tracking event sent either way.
+        /// swallowed; the busy flag is cleared either way, the tracking event is sent only when
+        /// both files were written.
         /// </summary>
         public async void ComposeMail()
         {
@@ -178,11 +179,11 @@ namespace ZalneNex.Shared.ViewModels
                         ugsName = ugsName.Replace(c, '_');
                     }
 
-                    await fs.WriteFile(csvName, csv);
-                    await fs.WriteFile(ugsName, ugs);
+                    if (await fs.WriteFile(csvName, csv) & await fs.WriteFile(ugsName, ugs)) {
+                        ServiceLocator.GetService<TrackingService>().TrackScreen(TrackingScreen.SCANNEN_MAIL_VERSENDET);
+                    }
                 } catch (Exception) {
                 }
-            ServiceLocator.GetService<TrackingService>().TrackScreen(TrackingScreen.SCANNEN_MAIL_VERSENDET);
             mailComposingBusy = false;
             }
         }

@@ -116,8 +116,8 @@ namespace ZalneNex.Shared.ViewModels
 
             HandleRFHomeIdStuff();
 
-            // Compares to Filters.Count without the + 1 used in FilterLocations.
-            if(SelectedFilters.Count == 0 || SelectedFilters.Count == Filters.Count)
+            // Filters.Count + 1 means every category plus the added 10, as in FilterLocations.
+            if(SelectedFilters.Count == 0 || SelectedFilters.Count == Filters.Count + 1)
             {
                 subset = locs.ToList(); // shallow copy, yo
             } else {
@@ -189,14 +189,14 @@ namespace ZalneNex.Shared.ViewModels
         }
 
         /// <summary>
-        /// Re-ticks the accepted categories. Boxes ticked since the last accept are not cleared
-        /// here.
+        /// Ticks exactly the accepted categories again, so boxes ticked or cleared since the last
+        /// accept are reset.
         /// </summary>
         public void AbortSelection()
         {
-            foreach(LocationTypeSubViewModel ltsvm in SelectedFilters)
+            foreach(LocationTypeSubViewModel ltsvm in Filters)
             {
-                ltsvm.SetIsSelected(true, null);
+                ltsvm.SetIsSelected(SelectedFilters.Contains(ltsvm), null);
             }
             UpdateSelectionState();
         }

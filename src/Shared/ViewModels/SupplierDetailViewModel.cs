@@ -41,8 +41,8 @@ namespace ZalneNex.Shared.ViewModels
         {
             get
             {
-                // All three hotline getters filter on UID 1 and return the first match, or null
-                // when there is none.
+                // Each hotline getter filters on its own UID (1, 2, 3) and returns the first
+                // match, or null when there is none.
                 return Supplier.Hotlines.Where(w => w.UID == 1).FirstOrDefault();
             }
         }
@@ -51,7 +51,7 @@ namespace ZalneNex.Shared.ViewModels
         {
             get
             {
-                return Supplier.Hotlines.Where(w => w.UID == 1).FirstOrDefault();
+                return Supplier.Hotlines.Where(w => w.UID == 2).FirstOrDefault();
             }
         }
 
@@ -59,7 +59,7 @@ namespace ZalneNex.Shared.ViewModels
         {
             get
             {
-                return Supplier.Hotlines.Where(w => w.UID == 1).FirstOrDefault();
+                return Supplier.Hotlines.Where(w => w.UID == 3).FirstOrDefault();
             }
         }
     }

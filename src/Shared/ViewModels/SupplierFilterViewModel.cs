@@ -155,14 +155,14 @@ namespace ZalneNex.Shared.ViewModels
         }
 
         /// <summary>
-        /// Marks every accepted filter as selected again. It never clears filters that were
-        /// selected later, so any extra toggles stay in place.
+        /// Marks exactly the accepted filters as selected again, so toggles made since the last
+        /// accept are undone.
         /// </summary>
         public void AbortSelection()
         {
-            foreach (var f in SelectedFilters)
+            foreach (var f in Filters)
             {
-                f.SetIsSelected(true, null);
+                f.SetIsSelected(SelectedFilters.Contains(f), null);
             }
 
             UpdateSelectionState();

@@ -123,13 +123,14 @@ namespace ZalneNex.Shared.ViewModels
         }
 
         /// <summary>
-        /// Marks the accepted brands as selected again. Right after Load this marks every brand.
+        /// Marks exactly the accepted brands as selected again, so toggles made since the last
+        /// accept are undone. Right after Load this marks every brand.
         /// </summary>
         public void AbortSelection()
         {
-            foreach (var s in SelectedSuppliers)
+            foreach (var s in Suppliers)
             {
-                s.SetIsSelected(true, null);
+                s.SetIsSelected(SelectedSuppliers.Contains(s), null);
             }
 
             UpdateSelectionState();

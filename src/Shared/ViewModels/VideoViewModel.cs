@@ -16,15 +16,14 @@ namespace ZalneNex.Shared.ViewModels
         bool isLoading;
 
         /// <summary>
-        /// Async void: callers cannot await it. A null result from GetVideos makes Filter.Load
-        /// throw, and IsLoading then stays true.
+        /// Async void: callers cannot await it. A null result from GetVideos loads no videos.
         /// </summary>
         public async void Load()
         {
             IsLoading = true;
 
             // The highest UID comes first.
-            var data = (await ServiceLocator.GetService<DataService>().GetVideos())?.OrderByDescending(o => o.UID);
+            var data = (await ServiceLocator.GetService<DataService>().GetVideos())?.OrderByDescending(o => o.UID) ?? Enumerable.Empty<Video>();
             
             Filter.Load(data);
 
@@ -61,9 +60,9 @@ namespace ZalneNex.Shared.ViewModels
 
                 if (code == HttpStatusCode.Forbidden)
                 {
-                    // Load is not awaited, so IsLoading goes false below while Load is still
-                    // running, and Load then sets it again itself.
+                    // Load is not awaited; it keeps IsLoading set until it is done.
                     Load();
+                    return;
                 }
             }
 
