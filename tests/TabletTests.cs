@@ -1,3 +1,4 @@
+using System.IO;
 using System.Text.RegularExpressions;
 using Android;
 using Xunit;
@@ -17,6 +18,16 @@ namespace ZalneNex.Tests
 			Assert.Contains("  selected_indicator\n  title_view: Keramo Bad\n", screen);
 			Assert.Contains("fragment_container_right\n  tv_title: Keramo Bad\n  row_1\n    tv_header: PRODUKTBERATUNG\n", screen);
 			Assert.DoesNotContain("tv_title: Aquatherm", screen);
+		}
+
+		[Fact]
+		public void OnATabletAServiceTimeKeyBeyondTheWeekdaysIsSkipped()
+		{
+			TestApp.Start(backend: false, tablet: true);
+			File.WriteAllText(Path.Combine(TestApp.Home, "suppliers.json"), SupplierTests.HolidaySuppliers);
+			Device.Tap("main_suppliers");
+			Device.Tap("title_view", 1);
+			Assert.Matches("fragment_container_right\n  tv_title: Beta Wärme\n  tv_header: NOTDIENST\n  tv_phone: 0221 2\n(  tv_day\\d: \\w\\w:\t07:00 Uhr - 17:00 Uhr\n){5}(\\[.*\n)*$", TestApp.Screen());
 		}
 
 		[Fact]

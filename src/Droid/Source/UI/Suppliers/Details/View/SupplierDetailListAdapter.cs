@@ -135,10 +135,19 @@ namespace ZalneNex.Droid.Source.UI.Suppliers.Details.View
 
             if (item.HasServices)
             {
-                // Only the keys present in ServiceTimes are touched; a day missing from the
-                // dictionary keeps whatever visibility the recycled holder had.
+                // All day rows are hidden first, so a day missing from ServiceTimes does not keep
+                // what the recycled holder showed before.
+                foreach (var row in vh.Days.Values)
+                {
+                    row.Visibility = ViewStates.Gone;
+                }
                 foreach (string key in item.Hotline.ServiceTimes.Keys)
                 {
+                    // A key other than the seven weekdays has no row and is skipped.
+                    if (!vh.Days.ContainsKey(key))
+                    {
+                        continue;
+                    }
                     var day = item.Hotline.ServiceTimes[key];
                     // A day shows hours only with both start and end set and not marked closed.
                     // Start and End are seconds since midnight.
@@ -147,13 +156,6 @@ namespace ZalneNex.Droid.Source.UI.Suppliers.Details.View
                         var start = TimeSpan.FromSeconds(day.Start.Value);
                         var end = TimeSpan.FromSeconds(day.End.Value);
                         string prefix = GetDayPrefix(key);
-                        // A key with no prefix hides its row and skips it. vh.Days has no entry
-                        // for such a key, so this lookup would throw.
-                        if (prefix == null)
-                        {
-                            vh.Days[key].Visibility = ViewStates.Gone;
-                            continue;
-                        }
                         vh.Days[key].Visibility = ViewStates.Visible;
                         SpannableString s = null;
                         // 00:00 to 00:00 is shown as open all day, "00:00 Uhr - 24:00 Uhr".

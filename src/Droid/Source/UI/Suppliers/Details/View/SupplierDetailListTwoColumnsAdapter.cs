@@ -131,20 +131,25 @@ namespace ZalneNex.Droid.Source.UI.Suppliers.Details.View
             if (item.HasServices)
             {
                 // Same rules as the single-column adapter: seconds since midnight, 00:00 to 00:00
-                // shown as 24 hours, and the tab at index 3.
+                // shown as 24 hours, and the tab at index 3. All day rows are hidden first, so a
+                // day missing from ServiceTimes does not keep what the recycled holder showed.
+                foreach (var row in vh.Days.Values)
+                {
+                    row.Visibility = ViewStates.Gone;
+                }
                 foreach (string key in item.Hotline.ServiceTimes.Keys)
                 {
+                    // A key other than the seven weekdays has no row and is skipped.
+                    if (!vh.Days.ContainsKey(key))
+                    {
+                        continue;
+                    }
                     var day = item.Hotline.ServiceTimes[key];
                     if (day.Start != null && day.End != null && (day.Closed == null || day.Closed == false))
                     {
                         var start = TimeSpan.FromSeconds(day.Start.Value);
                         var end = TimeSpan.FromSeconds(day.End.Value);
                         string prefix = GetDayPrefix(key);
-                        if (prefix == null)
-                        {
-                            vh.Days[key].Visibility = ViewStates.Gone;
-                            continue;
-                        }
                         vh.Days[key].Visibility = ViewStates.Visible;
                         Android.Text.SpannableString s = null;
                         if (start.Hours == 0 && start.Minutes == 0 && end.Hours == 0 && end.Minutes == 0)
