@@ -118,6 +118,12 @@ namespace ZalneNex.Droid.Source.UI.Suppliers
                 // The first supplier is preselected; with no suppliers the list gets null and the
                 // details pane stays empty.
                 var suppliers = await ServiceLocator.GetService<DataService>().GetSuppliers();
+                // The screen may have been left while the suppliers loaded; a destroyed activity
+                // takes no more fragments.
+                if (IsDestroyed)
+                {
+                    return;
+                }
                 FilterListFragment filterFragment = FilterListFragment.GetInstance("LIEFERANT AUSWÄHLEN", FilterMode.Suppliers);
                 
                 SupplierListFragment supplierListFragment = null;
@@ -138,7 +144,9 @@ namespace ZalneNex.Droid.Source.UI.Suppliers
                     transaction.Replace(_containerRight.Id, SupplierDetailFragment.GetInstance(suppliers[0]), DetailsFragmentTag);
                 }
 
-                transaction.Commit();
+                // The state may have been saved meanwhile (the app went to the background); the
+                // fragments are still added then, only not into that saved state.
+                transaction.CommitAllowingStateLoss();
             }
             else
             {
