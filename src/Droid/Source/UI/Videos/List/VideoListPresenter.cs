@@ -13,7 +13,7 @@ namespace ZalneNex.Droid.Source.UI.Videos.List
     public class VideoListPresenter : IPresenterContract<IViewContract>
     {
         IViewContract _view;
-        private List<Video> _videos;
+        private List<Video> _videos = new List<Video>();
 
         private DataService _dataService;
         public VideoListPresenter()
@@ -60,8 +60,8 @@ namespace ZalneNex.Droid.Source.UI.Videos.List
         public void SetFilteredBrands(List<string> brands)
         {
             
-            // A single entry starting with "Alle" means no filtering; _videos must already be
-            // loaded, otherwise this throws.
+            // A single entry starting with "Alle" means no filtering; before the videos have
+            // loaded, _videos is empty and so is the list shown.
             if (brands.Count == 1 && brands[0].StartsWith("Alle"))
             {
                 _view.SetVideos(_videos);
