@@ -36,7 +36,9 @@ namespace ZalneNex.Droid.Source.UI.Filter.List
             filterListContent.SetLayoutManager(new LinearLayoutManager(Context));
             filterListContent.SetAdapter(_filterListAdapter);
             // Any change in selection sends an update to the presenter, so filters apply at once
-            // without a confirm step.
+            // without a confirm step. The adapter outlives a recreated view, so the handler is
+            // removed before it is added again.
+            _filterListAdapter.OnFilterSelected -= FilterSelected;
             _filterListAdapter.OnFilterSelected += FilterSelected;
 
             var button = inflatedView.FindViewById(Resource.Id.filter_close_button);

@@ -45,6 +45,8 @@ namespace ZalneNex.Droid.Source.UI.Settings.Menu
 			_loginBtnText = view.FindViewById<CustomFontTextView>(Resource.Id.login_text);
 
 			_auth = ServiceLocator.GetService<AuthService>();
+			// A recreated view comes here again; the handler stays added once until OnDestroy.
+			_auth.OnLoginStatusChanged -= Auth_OnLoginStatusChanged;
 			_auth.OnLoginStatusChanged += Auth_OnLoginStatusChanged;
 			Auth_OnLoginStatusChanged(_auth.IsLoggedIn);
 

@@ -33,8 +33,9 @@ namespace ZalneNex.Droid.Source.UI.Suppliers.Filter
             list.SetLayoutManager(new LinearLayoutManager(Context, LinearLayoutManager.Vertical, false));
             list.SetAdapter(_filterListAdapter);
 
-            // OnCreateView runs again when the view is recreated, and each run adds another
-            // FilterSelected subscription to the same adapter.
+            // OnCreateView runs again when the view is recreated, so the FilterSelected
+            // subscription is removed before it is added to the same adapter again.
+            _filterListAdapter.OnFilterSelected -= FilterSelected;
             _filterListAdapter.OnFilterSelected += FilterSelected;
 
             var header = v.FindViewById<TextView>(Resource.Id.supplier_filter_header);

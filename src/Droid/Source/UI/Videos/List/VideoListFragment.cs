@@ -35,8 +35,9 @@ namespace ZalneNex.Droid.Source.UI.Videos.List
         {
             var inflatedView = (ViewGroup)inflater.Inflate(Resource.Layout.fragment_video_list_content, container, false);
 
-            // The handler is added on each view creation; since the adapter is a field, a
-            // recreated view adds it once more.
+            // The adapter is a field and outlives a recreated view, so the handler is removed
+            // before it is added again; it stays added once.
+            _videoListAdapter.OnVideoClick -= OnVideoClicked;
             _videoListAdapter.OnVideoClick += OnVideoClicked;
 
             var videoListContent = inflatedView.FindViewById<RecyclerView>(Resource.Id.RecyclerViewList);
