@@ -84,9 +84,9 @@ namespace ZalneNex.Droid.Source.UI.Suppliers.List.View
         /// supplier, and always one footer at the end.
         /// </summary>
         private void InitInternal(IEnumerable<Supplier> suppliers){
-            // The ordinal upper-cased letter is used for grouping, but the sort uses the current
-            // culture, so a letter can get more than one header.
-            var sortedSuppliers = suppliers.OrderBy(x => x.Title);
+            // Sorted first by the upper-cased letter used for grouping, then by title, so each
+            // letter (an umlaut apart from its base letter) gets a single header.
+            var sortedSuppliers = suppliers.OrderBy(x => x.Title.Substring(0, 1).ToUpper()).ThenBy(x => x.Title);
             items.Clear();
             string lastLetter = "";
             foreach (var sup in sortedSuppliers){
