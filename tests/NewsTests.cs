@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using Android;
 using Xunit;
 using ZalneNex.Droid.Source.UI.Main;
@@ -43,6 +44,18 @@ namespace ZalneNex.Tests
 			Assert.Contains("main_news: News (4)", TestApp.Screen());
 			TestApp.Start(restart: true);
 			Assert.Contains("main_news: News (4)", TestApp.Screen());
+		}
+
+		[Fact]
+		public void OfflineWithNoNewsCachedTheFeedOpensEmptyInsteadOfLoadingWithoutEnd()
+		{
+			TestApp.Start(backend: false);
+			File.WriteAllText(Path.Combine(TestApp.Home, "news.json"), "{\"result\": {\"meta\": {\"total\": 0}, \"data\": []}}");
+			TestApp.Start(backend: false, restart: true);
+			Device.Tap("main_news");
+			var screen = TestApp.Screen();
+			Assert.DoesNotContain("Wird geladen", screen);
+			Assert.DoesNotContain("newsItem", screen);
 		}
 	}
 }

@@ -65,18 +65,14 @@ namespace ZalneNex.Droid.Source.UI.News
 			base.OnStop();
 		}
 
+		/// <summary>
+		/// A refresh that still brings no news shows the empty feed instead of refreshing again.
+		/// </summary>
 		private void DataService_DataRefreshed(int unreadNewsCount)
 		{
 			var news = ServiceLocator.GetService<NewsService>().NewsList;
-			if (news.Count > 0)
-			{
-				data.DataRefreshed -= DataService_DataRefreshed;
-				InitializeWithNews(news);
-			}
-			else
-			{
-				data.RefreshData(true);
-			}
+			data.DataRefreshed -= DataService_DataRefreshed;
+			InitializeWithNews(news);
 		}
 
 		private void InitializeWithNews(List<Shared.Models.News> news)
