@@ -57,6 +57,13 @@ namespace ZalneNex.Droid.Source.UI.News
 					InitializeWithNews(_news);
 				}
 			}
+			else if (_overlay?.Parent != null)
+			{
+				// Still waiting for the first news: OnStop removed the handler, and the refresh may
+				// have finished meanwhile, so it is added again and the news are refreshed once more.
+				data.DataRefreshed += DataService_DataRefreshed;
+				data.RefreshData(true);
+			}
 		}
 
 		protected override void OnStop()
