@@ -292,6 +292,8 @@ namespace Android.Support.V4.App
 		}
 
 		public void Commit() => _manager.Enqueue(() => _manager.Execute(this));
+		/// <summary>As Commit; allowed after the activity's state was saved, which this device does not model.</summary>
+		public void CommitAllowingStateLoss() => Commit();
 	}
 
 	/// <summary>The loaders of one fragment: started with it, stopped with it, reset when it is destroyed.</summary>

@@ -146,7 +146,8 @@ namespace ZalneNex.Droid.Source.UI.News
 				transaction = transaction.AddToBackStack("NewsDetailFragment");
 			}
 
-			transaction.Commit();
+			// The article may finish loading after the activity was stopped and its state saved.
+			transaction.CommitAllowingStateLoss();
 		}
 
 		private void ShowLoadingOverlay()
