@@ -26,6 +26,9 @@ namespace ZalneNex.Tests
 			Assert.Contains("titleView: Frankfurt am Main", screen);
 			Assert.DoesNotContain("titleView: Köln", screen);
 			Assert.DoesNotContain("ALLE STANDORTE", screen);
+
+			Device.SetPosition(50.95, 6.97);
+			Assert.Matches("STANDORTE IN DER UMGEBUNG VON ZEIL 100\\s+titleView: Frankfurt am Main", TestApp.Screen());
 		}
 
 		/// <summary>The section headers, towns and distances the list shows, in order.</summary>

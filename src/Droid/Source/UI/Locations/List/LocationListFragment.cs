@@ -39,6 +39,7 @@ namespace ZalneNex.Droid.Source.UI.Locations.List
         private RecyclerView recyclerView;
         private EditText searchText;
         private TextView filterTextView;
+        private bool _addressResultsShown;
 
         public event EventHandler OnGotoFilter;
 
@@ -138,6 +139,7 @@ namespace ZalneNex.Droid.Source.UI.Locations.List
             // being reused with the new rows.
             ResetRecyclerView();
 
+            _addressResultsShown = true;
             _listAdapter.SetPerimeterResults(items, result);
         }
 
@@ -222,11 +224,12 @@ namespace ZalneNex.Droid.Source.UI.Locations.List
 
         /// <summary>
         /// Each successful position fix re-applies the view model filter and rebuilds both
-        /// sections; this assumes SetViewModel has already been called.
+        /// sections, unless the branches around a searched address are shown; this assumes
+        /// SetViewModel has already been called.
         /// </summary>
         private void OnUpdateLocationResult(UpdateLocationResult result)
         {
-            if (result.Success)
+            if (result.Success && !_addressResultsShown)
             {
                 viewModel.ApplyFilter();
                 SetLocations(viewModel.FilteredLocations.ToList(), viewModel.NearLocations.ToList());
@@ -280,6 +283,8 @@ namespace ZalneNex.Droid.Source.UI.Locations.List
         public void SetLocations(List<RFLocation> locations, List<LocationSubViewModel> nearLocations)
         {
             ResetRecyclerView();
+
+            _addressResultsShown = false;
 
             _listAdapter.SetLocations(locations, nearLocations);
             _listAdapter.FilterList(searchText.Text);
