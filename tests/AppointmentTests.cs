@@ -1,11 +1,16 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Text.Json.Nodes;
 using System.Threading;
+using System.Threading.Tasks;
 using Android;
+using Android.Content;
 using StbImageWriteSharp;
 using Xunit;
+using ZalneNex.Droid.Source.UI.Appointment.Inquiry;
 
 namespace ZalneNex.Tests
 {
@@ -111,6 +116,35 @@ namespace ZalneNex.Tests
 				Assert.DoesNotContain("Anfrage wird gesendet", screen);
 				Device.PressDialogButton("positive");
 			}
+		}
+
+		[Fact]
+		public async Task AnAttachmentThatArrivesInPiecesIsEncodedWhole()
+		{
+			TestApp.Services();
+			var pipe = Path.Combine(Directory.CreateTempSubdirectory("zalnenex").FullName, "plan.pdf");
+			Assert.Equal(0, mkfifo(pipe, 0x180));
+			var data = Enumerable.Range(0, 300000).Select(i => (byte)(i % 251 + 1)).ToArray();
+			_ = Task.Run(() => File.WriteAllBytes(pipe, data));
+			var presenter = new AppointmentInquiryPresenter();
+			presenter.OnViewAttached(new PipeView(), true);
+			var encode = typeof(AppointmentInquiryPresenter).GetMethod("EncodeAttachmentToBase64", BindingFlags.NonPublic | BindingFlags.Instance);
+			var attachment = new AttachmentModel { Path = Android.Net.Uri.FromFile(new Java.IO.File(pipe)).ToString(), SizeInBytes = data.Length };
+			Assert.Equal(data, Convert.FromBase64String(await (Task<string>)encode.Invoke(presenter, new object[] { attachment })));
+		}
+
+		/// <summary>Makes a named pipe; it hands its content out in pieces of at most its capacity, as a content provider's pipe does.</summary>
+		[DllImport("libc", SetLastError = true)]
+		private static extern int mkfifo(string path, uint mode);
+
+		private sealed class PipeView : IViewContract
+		{
+			public void SetInquiryModel(InquiryModel model) { }
+			public ContentResolver GetContentResolver() => new ContentResolver();
+			public void ShowSuccessOverlay() { }
+			public void ShowErrorOverlay() { }
+			public void ShowNoInternetError() { }
+			public void ShowLoadingOverlay() { }
 		}
 
 		private static void Fill()

@@ -177,10 +177,13 @@ namespace ZalneNex.Droid.Source.UI.Appointment.Inquiry
                     using (var reader = new Java.IO.BufferedInputStream(_view.GetContentResolver()
                         .OpenInputStream(Android.Net.Uri.Parse(attachment.Path))))
                     {
-                        // The buffer size comes from the stored SizeInBytes, and the cast to int
-                        // limits this to files under 2 GB.
+                        // The buffer size comes from the stored SizeInBytes, which limits this to
+                        // files under 2 GB. A read may return fewer bytes (a provider's pipe), so
+                        // reading goes on until the buffer is full or the stream ends.
                         bytes = new byte[attachment.SizeInBytes];
-                        await reader.ReadAsync(bytes, 0, (int) attachment.SizeInBytes);
+                        int read, total = 0;
+                        while (total < bytes.Length && (read = await reader.ReadAsync(bytes, total, bytes.Length - total)) > 0)
+                            total += read;
                     }
 
                     var base64 = Android.Util.Base64.EncodeToString(bytes, Android.Util.Base64Flags.Default);
