@@ -170,11 +170,13 @@ namespace ZalneNex.Droid.Source.UI.Appointment.Inquiry
             {
                 try
                 {
-                    if (_view == null)
+                    // Read once: OnViewDetached may clear _view on the UI thread meanwhile.
+                    var view = _view;
+                    if (view == null)
                         return "";
 
                     byte[] bytes;
-                    using (var reader = new Java.IO.BufferedInputStream(_view.GetContentResolver()
+                    using (var reader = new Java.IO.BufferedInputStream(view.GetContentResolver()
                         .OpenInputStream(Android.Net.Uri.Parse(attachment.Path))))
                     {
                         // The buffer size comes from the stored SizeInBytes, which limits this to
