@@ -126,9 +126,11 @@ namespace ZalneNex.Droid.Source.UI.Appointment.Inquiry
                 if (success)
                 {
                     _view?.ShowSuccessOverlay();
-                    // Only a successful send resets the form; on failure the entered data stays
-                    // for a retry.
-                    _inquiryModel = new InquiryModel(); // clear for future mail sendings
+                    // Only a successful send resets the form, to the values the constructor
+                    // prefills; on failure the entered data stays for a retry.
+                    var settingsService = ServiceLocator.GetService<SettingsService>();
+                    _inquiryModel = new InquiryModel { CustomerNumber = settingsService.UserNumber, Company = settingsService.UserCompany,
+                        Email = settingsService.UserMail, Date = DateTime.Today }; // clear for future mail sendings
                     _view?.SetInquiryModel(_inquiryModel);
                 }
                 else
