@@ -266,14 +266,11 @@ namespace ZalneNex.Droid.Source.UI.Appointment.Inquiry
             }
         }
 
-        /// <summary>
-        /// _location must already be set here, because its UID is written without a null check.
-        /// </summary>
         public override void OnSaveInstanceState(Bundle outState)
         {
             // Only the location id is saved; OnCreateView looks the location up again through
-            // DataService.
-            outState.PutInt("locId", _location.UID);
+            // DataService. Without a location yet, -1 is saved, which finds none.
+            outState.PutInt("locId", _location?.UID ?? -1);
             outState.PutString("session", _downsamplerSession);
             UpdateInquiryModelData();
             base.OnSaveInstanceState(outState);
