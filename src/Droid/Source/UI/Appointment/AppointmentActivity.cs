@@ -71,14 +71,16 @@ namespace ZalneNex.Droid.Source.UI.Appointment
             }
 
             // After recreation the fragment manager restores the inquiry fragment itself; adding
-            // it again would duplicate it.
-            if (savedInstanceState == null)
+            // it again would duplicate it. The locations may arrive after the activity was
+            // destroyed, or stopped with its state saved, so nothing is added to a destroyed one
+            // and the commit allows state loss.
+            if (savedInstanceState == null && !IsDestroyed)
             {
                 var appointmentInquiryFragment = new AppointmentInquiryFragment();
                 appointmentInquiryFragment.SetLocation(location);
                 SupportFragmentManager.BeginTransaction()
                     .Replace(Resource.Id.containerFull, appointmentInquiryFragment, AppointmentFragmentTag)
-                    .Commit();
+                    .CommitAllowingStateLoss();
             }
         }
 
