@@ -115,6 +115,9 @@ namespace ZalneNex.Droid.Source.Utils
                 bitmap.Compress(Bitmap.CompressFormat.Jpeg, 80, byteStreamJpeg);
                 temporaryArrayByteJpeg = byteStreamJpeg.ToArray();
             }
+            // The pixels are no longer needed once compressed, also not by a retry, which decodes
+            // anew.
+            bitmap.Dispose();
 
             if (temporaryArrayByteJpeg != null)
             {
