@@ -143,7 +143,12 @@ namespace ZalneNex.Droid.Source.Utils
             // The path is hashed to a 32-character upper-case hex name, e.g. 16 bytes give 32 hex
             // digits plus ".jpg".
             byte[] inputBytes = System.Text.Encoding.UTF8.GetBytes(uri.Path);
-            byte[] hash = _md5.ComputeHash(inputBytes);
+            byte[] hash;
+            // Process runs on pool threads, and one MD5 instance must not hash on two at once.
+            lock (_md5)
+            {
+                hash = _md5.ComputeHash(inputBytes);
+            }
 
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < hash.Length; i++)
