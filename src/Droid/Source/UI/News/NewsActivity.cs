@@ -73,13 +73,18 @@ namespace ZalneNex.Droid.Source.UI.News
 		}
 
 		/// <summary>
-		/// A refresh that still brings no news shows the empty feed instead of refreshing again.
+		/// A refresh that still brings no news shows the empty feed instead of refreshing again. The
+		/// start-up download raises DataRefreshed on a worker thread, so the screen is changed on the
+		/// UI thread.
 		/// </summary>
 		private void DataService_DataRefreshed(int unreadNewsCount)
 		{
-			var news = ServiceLocator.GetService<NewsService>().NewsList;
-			data.DataRefreshed -= DataService_DataRefreshed;
-			InitializeWithNews(news);
+			RunOnUiThread(() =>
+			{
+				var news = ServiceLocator.GetService<NewsService>().NewsList;
+				data.DataRefreshed -= DataService_DataRefreshed;
+				InitializeWithNews(news);
+			});
 		}
 
 		private void InitializeWithNews(List<Shared.Models.News> news)
