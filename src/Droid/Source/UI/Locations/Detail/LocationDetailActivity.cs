@@ -75,7 +75,12 @@ namespace ZalneNex.Droid.Source.UI.Locations.Detail
                 {
                     transaction.Replace(_containerRight.Id, LocationDetailFragment.GetInstance(first.UID), DetailsFragmentTag);
                 }
-                transaction.Commit();
+                // Two panes load the branches first, which may end after the activity was
+                // destroyed, or stopped with its state saved.
+                if (!IsDestroyed)
+                {
+                    transaction.CommitAllowingStateLoss();
+                }
             }
         }
 
@@ -145,7 +150,8 @@ namespace ZalneNex.Droid.Source.UI.Locations.Detail
         {
             var fragment = new SearchFilterFragment();
             fragment.SetAddressList(results);
-            SupportFragmentManager.BeginTransaction().Add(_containerLeft.Id, fragment, SearchFragmentTag).AddToBackStack(null).Commit();
+            // The results come after the address search, which may end once the state is saved.
+            SupportFragmentManager.BeginTransaction().Add(_containerLeft.Id, fragment, SearchFragmentTag).AddToBackStack(null).CommitAllowingStateLoss();
         }
 
         private void OnAddressSelected(AddressResult result)
