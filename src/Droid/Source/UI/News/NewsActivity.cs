@@ -57,6 +57,13 @@ namespace ZalneNex.Droid.Source.UI.News
 					InitializeWithNews(_news);
 				}
 			}
+			else if (_overlay?.Parent != null)
+			{
+				// Still waiting for the first news: OnStop removed the handler, and the refresh may
+				// have finished meanwhile, so it is added again and the news are refreshed once more.
+				data.DataRefreshed += DataService_DataRefreshed;
+				data.RefreshData(true);
+			}
 		}
 
 		protected override void OnStop()
@@ -65,18 +72,19 @@ namespace ZalneNex.Droid.Source.UI.News
 			base.OnStop();
 		}
 
+		/// <summary>
+		/// A refresh that still brings no news shows the empty feed instead of refreshing again. The
+		/// start-up download raises DataRefreshed on a worker thread, so the screen is changed on the
+		/// UI thread.
+		/// </summary>
 		private void DataService_DataRefreshed(int unreadNewsCount)
 		{
-			var news = ServiceLocator.GetService<NewsService>().NewsList;
-			if (news.Count > 0)
+			RunOnUiThread(() =>
 			{
+				var news = ServiceLocator.GetService<NewsService>().NewsList;
 				data.DataRefreshed -= DataService_DataRefreshed;
 				InitializeWithNews(news);
-			}
-			else
-			{
-				data.RefreshData(true);
-			}
+			});
 		}
 
 		private void InitializeWithNews(List<Shared.Models.News> news)
@@ -143,7 +151,8 @@ namespace ZalneNex.Droid.Source.UI.News
 				transaction = transaction.AddToBackStack("NewsDetailFragment");
 			}
 
-			transaction.Commit();
+			// The article may finish loading after the activity was stopped and its state saved.
+			transaction.CommitAllowingStateLoss();
 		}
 
 		private void ShowLoadingOverlay()

@@ -126,9 +126,11 @@ namespace ZalneNex.Droid.Source.UI.Appointment.Inquiry
                 if (success)
                 {
                     _view?.ShowSuccessOverlay();
-                    // Only a successful send resets the form; on failure the entered data stays
-                    // for a retry.
-                    _inquiryModel = new InquiryModel(); // clear for future mail sendings
+                    // Only a successful send resets the form, to the values the constructor
+                    // prefills; on failure the entered data stays for a retry.
+                    var settingsService = ServiceLocator.GetService<SettingsService>();
+                    _inquiryModel = new InquiryModel { CustomerNumber = settingsService.UserNumber, Company = settingsService.UserCompany,
+                        Email = settingsService.UserMail, Date = DateTime.Today }; // clear for future mail sendings
                     _view?.SetInquiryModel(_inquiryModel);
                 }
                 else
@@ -170,17 +172,22 @@ namespace ZalneNex.Droid.Source.UI.Appointment.Inquiry
             {
                 try
                 {
-                    if (_view == null)
+                    // Read once: OnViewDetached may clear _view on the UI thread meanwhile.
+                    var view = _view;
+                    if (view == null)
                         return "";
 
                     byte[] bytes;
-                    using (var reader = new Java.IO.BufferedInputStream(_view.GetContentResolver()
+                    using (var reader = new Java.IO.BufferedInputStream(view.GetContentResolver()
                         .OpenInputStream(Android.Net.Uri.Parse(attachment.Path))))
                     {
-                        // The buffer size comes from the stored SizeInBytes, and the cast to int
-                        // limits this to files under 2 GB.
+                        // The buffer size comes from the stored SizeInBytes, which limits this to
+                        // files under 2 GB. A read may return fewer bytes (a provider's pipe), so
+                        // reading goes on until the buffer is full or the stream ends.
                         bytes = new byte[attachment.SizeInBytes];
-                        await reader.ReadAsync(bytes, 0, (int) attachment.SizeInBytes);
+                        int read, total = 0;
+                        while (total < bytes.Length && (read = await reader.ReadAsync(bytes, total, bytes.Length - total)) > 0)
+                            total += read;
                     }
 
                     var base64 = Android.Util.Base64.EncodeToString(bytes, Android.Util.Base64Flags.Default);
