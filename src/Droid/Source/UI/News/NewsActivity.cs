@@ -26,6 +26,7 @@ namespace ZalneNex.Droid.Source.UI.News
 		private int _newsId;
 		private DataService data;
 		private View _overlay;
+		private bool _refreshRepeated;
 
 		private List<Shared.Models.News> _news;
 
@@ -73,18 +74,23 @@ namespace ZalneNex.Droid.Source.UI.News
 		}
 
 		/// <summary>
-		/// A refresh that still brings no news shows the empty feed instead of refreshing again. The
-		/// start-up download raises DataRefreshed on a worker thread, so the screen is changed on the
-		/// UI thread.
+		/// A refresh that brings no news is repeated once; if that brings none either, the empty feed
+		/// is shown. The start-up download raises DataRefreshed on a worker thread, so the screen is
+		/// changed on the UI thread.
 		/// </summary>
 		private void DataService_DataRefreshed(int unreadNewsCount)
 		{
-			RunOnUiThread(() =>
+			var news = ServiceLocator.GetService<NewsService>().NewsList;
+			if (news.Count > 0 || _refreshRepeated)
 			{
-				var news = ServiceLocator.GetService<NewsService>().NewsList;
 				data.DataRefreshed -= DataService_DataRefreshed;
-				InitializeWithNews(news);
-			});
+				RunOnUiThread(() => InitializeWithNews(news));
+			}
+			else
+			{
+				_refreshRepeated = true;
+				data.RefreshData(true);
+			}
 		}
 
 		private void InitializeWithNews(List<Shared.Models.News> news)
