@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Android;
@@ -29,6 +30,19 @@ namespace ZalneNex.Tests
 
 			Device.SetPosition(50.95, 6.97);
 			Assert.Matches("STANDORTE IN DER UMGEBUNG VON ZEIL 100\\s+titleView: Frankfurt am Main", TestApp.Screen());
+		}
+
+		[Fact]
+		public void AnOpeningTimeKeyBeyondTheWeekdaysIsSkippedInTheBranchDetail()
+		{
+			TestApp.Start(backend: false);
+			File.WriteAllText(Path.Combine(TestApp.Home, "locations.json"), "{\"result\":{\"data\":[{\"uid\":901,\"title\":\"ZalneNex Test\",\"zip\":\"50829\",\"city\":\"Köln\",\"types\":[{\"uid\":9010,"
+				+ "\"title\":\"SE-Center\",\"type\":3,\"opening_times\":{\"monday\":{\"start\":27000,\"end\":59400},\"holiday\":{\"start\":36000,\"end\":43200}}}]}]}}");
+			TestApp.Start(backend: false, restart: true);
+			Device.Tap("main_locations");
+			Device.GrantPermissions(false);
+			Device.Tap("titleView");
+			Assert.Contains("monday: 07:30 Uhr - 16:30 Uhr", TestApp.Screen());
 		}
 
 		/// <summary>The section headers, towns and distances the list shows, in order.</summary>
